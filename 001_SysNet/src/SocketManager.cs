@@ -1,0 +1,110 @@
+using System;
+using System.Net . Sockets ;
+
+namespace Sys.Net
+{
+	public class SocketManager
+	{
+	    private Byte [ ]  buffer ;
+
+	    protected Socket m_Socket ;
+        private System.DateTime m_CreationDate = System.DateTime.Now ;
+
+	    private SocketInfo m_SocketInfo ;
+
+	    /// <summary>
+	    /// Shared by all instances; only buffers created after a change use the new size.
+	    /// </summary>
+	    public static int BUFFER_SIZE = 32767 ;
+
+	    public static void Throttle ( int bufferSize )
+	    {
+	    	BUFFER_SIZE = bufferSize ;
+	    }
+	    
+		public SocketManager ( Socket socket )
+		{
+			// The buffer is allocated once per instance and reused for every receive.
+			buffer = new Byte [ BUFFER_SIZE ] ;
+			m_Socket = socket ;
+			// May be null when remote details cannot be read, since LoadSocketInformation swallows
+			// failures.
+			m_SocketInfo = SocketInfo . LoadSocketInformation ( socket ) ;
+		}
+
+	    ~SocketManager ( )
+	    {
+	    	m_Socket     = null ;
+	    	m_SocketInfo = null ;
+	    }
+	    
+	    public Byte [ ] Buffer
+	    {
+	    	get
+	    	{
+	    		return buffer ;
+	    	}
+	    	set
+	    	{
+	    		buffer = value ;
+	    	}
+	    }
+	    
+	    public SocketInfo SocketInfo
+	    {
+	    	get
+	    	{
+	    		return m_SocketInfo ;
+	    	}
+	    	set
+	    	{
+	    		m_SocketInfo = value ;
+	    	}
+	    }
+		
+		public SocketManager ( )
+		{
+		}
+
+		public Socket Socket
+		{
+			get
+			{
+				return m_Socket  ;
+			}
+			set
+			{
+				m_Socket = value ;
+			}
+		}
+
+		/// <summary>
+		/// Any failure, including from Shutdown on an unconnected socket, surfaces as a generic
+		/// Exception and leaves the fields set.
+		/// </summary>
+		public void Clear ( )
+		{
+			try
+			{
+				try
+				{
+					if ( m_Socket != null )
+					{
+						m_Socket.Shutdown ( SocketShutdown.Both ) ;
+						m_Socket.Close    (                       ) ;
+					}
+				}
+				catch ( Exception )
+				{
+					throw new Exception ( "Not implemented from Socket Manager" );
+				}
+				m_Socket = null ;
+				m_SocketInfo = null ;
+			}
+			catch
+			{
+				throw new Exception ( "Not implemented from Socket Manager" );
+			}
+		}
+	}
+}
