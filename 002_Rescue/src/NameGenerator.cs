@@ -31,9 +31,8 @@ namespace Rescue
         {
             get
             {
-                // Random.Next(n) returns 0 to n-1, so passing Length - 1 means the last entry is
-                // never picked. With 10 names, indices 0 to 8 come back and index 9 never does.
-                return names[rand.Next(names.Length - 1)];
+                // Random.Next(n) returns 0 to n-1, so every entry can be picked.
+                return names[rand.Next(names.Length)];
             }
         }
     }

@@ -73,8 +73,11 @@ namespace Rescue
 
 
 		[STAThread]
-		static void Main()
+		static void Main(string[] args)
 		{
+			// The first argument names the mode; with none the program starts in Normal mode.
+			if (args.Length > 0)
+				Mode = (Modes)Enum.Parse(typeof(Modes), args[0]);
 			System.Windows.Forms.Application.EnableVisualStyles();
 			System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
 			

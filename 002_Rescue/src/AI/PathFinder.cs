@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Rescue.Engine;
 using Rescue.Engine.Map;
 
 namespace Rescue.AI

@@ -1,4 +1,3 @@
-using GUI;
 using System;
 using Irrlicht.Scene;
 using Irrlicht.Core;

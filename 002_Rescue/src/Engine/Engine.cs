@@ -13,6 +13,9 @@ using Rescue.Engine.Characters;
 using Rescue.Engine.Characters.Officers;
 using Rescue.Engine.Characters.Squads;
 using Rescue.Engine.Characters.Leaders;
+using Bomb = Rescue.Engine.Items.Bomb;
+using Door = Rescue.Engine.Items.Door;
+using Fire = Rescue.Engine.Items.Fire;
 
 namespace Rescue.Engine
 {
@@ -75,6 +78,9 @@ namespace Rescue.Engine
             this.clientNetwork = new CustomClient(this);
             this.clientNetwork.TryToConnect(hostIP, userName);
             this.itsName = userName;
+            // The voice room takes only a literal IPv4 address, so a host name is resolved first.
+            voiceChatManager = new VoiceChat();
+            voiceChatManager.Join(Array.Find(System.Net.Dns.GetHostAddresses(hostIP), a => a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork).ToString(), SharedCode.VoicePort);
         }
         #region push
         public void ChangeObjectPosition(int ID, Vector position, Vector rotation)
@@ -395,6 +401,7 @@ namespace Rescue.Engine
         }
         public void ConnectionRefusedDueToPlayerLimit()
         { 
+            graphicsManager.ConnectionRefused();
         }
         /// <summary>
         /// This applies a state pushed from the other side. Fire states take priority, and any
@@ -1455,6 +1462,10 @@ namespace Rescue.Engine
             // Send a close signal to the server, in order to get a kick
             if (clientNetwork != null)
                 this.clientNetwork.Dispose();
+
+            // The voice room's threads would keep the process alive after Main returns.
+            if (voiceChatManager != null)
+                voiceChatManager.Close();
         }
 
         private void Terminate()
@@ -1726,6 +1737,8 @@ namespace Rescue.Engine
             isHost = true;
             string localIP;
             hostNetwork = new CustomServer(this, out localIP);
+            voiceChatManager = new VoiceChat();
+            voiceChatManager.Create(SharedCode.VoicePort);
             graphicsManager.SessionCreated(localIP);
         }
         /// <summary>

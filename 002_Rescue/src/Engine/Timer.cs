@@ -4,7 +4,7 @@ using System.Security;
 namespace Rescue.Engine
 {
     /// <summary>
-    /// Frame clock built on the Windows performance counter. Tick must be called once per frame for
+    /// Frame clock built on the system's high-resolution counter. Tick must be called once per frame for
     /// FPS, DeltaTime and the interval flags to be right.
     /// </summary>
     public static class Timer
@@ -38,13 +38,17 @@ namespace Rescue.Engine
             static long stopTime = 0;
             static long lastElapsedTime = 0;
             static long baseTime = 0;
-            [DllImport("kernel32")]
-            [SuppressUnmanagedCodeSecurity]
-            public static extern bool QueryPerformanceFrequency(ref long PerformanceFrequency); // 64-bit value
+            public static bool QueryPerformanceFrequency(ref long PerformanceFrequency) // 64-bit value
+            {
+                PerformanceFrequency = System.Diagnostics.Stopwatch.Frequency;
+                return true;
+            }
 
-            [DllImport("kernel32")]
-            [SuppressUnmanagedCodeSecurity]
-            public static extern bool QueryPerformanceCounter(ref long PerformanceCount); // 64-bit value
+            public static bool QueryPerformanceCounter(ref long PerformanceCount) // 64-bit value
+            {
+                PerformanceCount = System.Diagnostics.Stopwatch.GetTimestamp();
+                return true;
+            }
 
             static FrameworkTimer()
             {
@@ -203,11 +207,12 @@ namespace Rescue.Engine
             deltaTime = (currentTime - lastTickTime);
             lastTickTime = currentTime;
 
-            // lastDotOneSecondCalculationTime is never advanced here. Once 0.1 s has passed after
-            // start-up, this flag stays true on every later tick.
+            // The 0.1 s window restarts at the tick that closes it, so the flag is true on at most
+            // one tick in every 0.1 s.
             if ((currentTime - lastDotOneSecondCalculationTime) >= .1)
             {
                 hasDotOneSecondPassed = true;
+                lastDotOneSecondCalculationTime = currentTime;
             }
             else
             {

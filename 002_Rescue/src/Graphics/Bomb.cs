@@ -3,14 +3,11 @@ using Irrlicht.Video;
 using Irrlicht.Core;
 using Irrlicht.GUI;
 using GE = Irrlicht.GUI.GUIEvent;
-using Irrlicht.Audio;
 using System.Xml.Serialization;
 using Rescue.Engine.Characters;
-using Rescue.Processes;
 using System.Windows.Forms;
 using Irrlicht;
 using Rescue.Engine.Characters.Leaders;
-using Rescue.Engine.Characters.Subordinates;
 
 
 namespace Rescue.Graphics

@@ -1,7 +1,6 @@
 using Irrlicht.Core;
 using Irrlicht.Scene;
 using Rescue;
-using Rescue.Objects;
 
 namespace Rescue.Graphics
 {

@@ -3,10 +3,8 @@ using Irrlicht.GUI;
 using Irrlicht.Scene;
 using Irrlicht.Core;
 using Irrlicht.Video;
-using Irrlicht.Collision;
-using Irrlicht.Audio;
 
-namespace Rescue.Graphics
+namespace Rescue.Engine
 {
     /// <summary>
     /// Static somewhat constant class to define an environment for an Irrlicht 3D Simulator

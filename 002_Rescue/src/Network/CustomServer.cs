@@ -4,7 +4,7 @@ using System.Xml;
 using Microsoft.DirectX.DirectPlay;
 using Rescue.Engine;
 using Rescue.Engine.Characters.Squads;
-using Rescue.Engine.CustomObject;
+using static Rescue.Engine.CustomObject;
 
 namespace Rescue.Network
 {

@@ -1,4 +1,5 @@
 using IrrKlang;
+using Rescue.Engine;
 
 namespace Rescue.Voice
 {

@@ -76,9 +76,9 @@ namespace Rescue.Voice
         {
             switch (state)
             {
-                case ServerState.Opened:
+                case ServerState.Running:
                     break;
-                case ServerState.Closed:
+                case ServerState.Shutdown:
                     if (Stop != null)
                         Stop(this, new EventArgs());
                     break;

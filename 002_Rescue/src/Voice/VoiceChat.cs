@@ -70,6 +70,16 @@ namespace Rescue.Voice
             networker.Create(port);
 
         }
+        /// <summary>
+        /// Ends the voice session: a joiner leaves the room, a creator closes it.
+        /// </summary>
+        public void Close()
+        {
+            if (joiningSession)
+                networker.Leave();
+            else
+                networker.Close();
+        }
 
         public delegate void EmptyDelegate();
 

@@ -1,5 +1,4 @@
 using System;
-using Rescue.Engine.Exceptions;
 
 namespace Rescue.Engine.Items
 {

@@ -4,6 +4,7 @@ using Rescue.Engine.Map;
 using Rescue.Engine.Items;
 using Rescue.Graphics;
 using Rescue.AI;
+using Fire = Rescue.Engine.Items.Fire;
 
 namespace Rescue.Engine.Characters.Squads
 {

@@ -5,6 +5,8 @@ using Rescue.Engine.Map;
 using Rescue.Engine.Items;
 using Rescue.Engine.Characters.Officers;
 using Rescue.Engine.Characters.Squads;
+using Bomb = Rescue.Engine.Items.Bomb;
+using Door = Rescue.Engine.Items.Door;
 
 namespace Rescue.Engine.Characters.Squads
 {
