@@ -219,9 +219,9 @@ namespace Sys.Net {
                     if (ClientDisconnected != null)
                         ClientDisconnected(this, ss);
                     
-                    // The client is dropped only when IsConnected reports false, so a socket still
-                    // reported as connected stays in the manager.
-                    if (!connManager.IsConnected(ref ss)) {
+                    // A client that closed its side is dropped even while its socket still reports
+                    // connected, so a pending shutdown can finish.
+                    {
                         this.connManager.RemoveClientBySocket(ss.Socket);
                         ss.Clear();
                         ss = null;

@@ -79,8 +79,8 @@ namespace Sys.Net
 		}
 
 		/// <summary>
-		/// Any failure, including from Shutdown on an unconnected socket, surfaces as a generic
-		/// Exception and leaves the fields set.
+		/// Shutdown is skipped for a socket that is no longer connected; any other failure surfaces
+		/// as a generic Exception and leaves the fields set.
 		/// </summary>
 		public void Clear ( )
 		{
@@ -90,7 +90,7 @@ namespace Sys.Net
 				{
 					if ( m_Socket != null )
 					{
-						m_Socket.Shutdown ( SocketShutdown.Both ) ;
+						if ( m_Socket.Connected ) m_Socket.Shutdown ( SocketShutdown.Both ) ;
 						m_Socket.Close    (                       ) ;
 					}
 				}
