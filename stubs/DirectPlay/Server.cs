@@ -21,6 +21,7 @@ namespace Microsoft.DirectX.DirectPlay
 
         private const int HostPlayerID = 1;
         private readonly object sync = new object();
+        private readonly object raising = new object();
         private readonly Dictionary<int, Player> players = new Dictionary<int, Player>();
         private TcpListener listener;
         private ApplicationDescription description;
@@ -142,8 +143,9 @@ namespace Microsoft.DirectX.DirectPlay
                 while (reader.ReadByte() == Frames.Data)
                 {
                     NetworkPacket packet = NetworkPacket.ReadFrom(reader);
-                    if (Receive != null)
-                        Receive(this, new ReceiveEventArgs { Message = new ReceiveMessage { SenderID = player.ID, ReceiveData = packet } });
+                    lock (raising)
+                        if (Receive != null)
+                            Receive(this, new ReceiveEventArgs { Message = new ReceiveMessage { SenderID = player.ID, ReceiveData = packet } });
                 }
             }
             catch (IOException)
@@ -167,14 +169,16 @@ namespace Microsoft.DirectX.DirectPlay
                     return;
             }
             p.Socket.Close();
-            if (PlayerDestroyed != null)
-                PlayerDestroyed(this, new PlayerDestroyedEventArgs { Message = new PlayerMessage { PlayerID = p.ID } });
+            lock (raising)
+                if (PlayerDestroyed != null)
+                    PlayerDestroyed(this, new PlayerDestroyedEventArgs { Message = new PlayerMessage { PlayerID = p.ID } });
         }
 
         private void Created(int playerID)
         {
-            if (PlayerCreated != null)
-                PlayerCreated(this, new PlayerCreatedEventArgs { Message = new PlayerMessage { PlayerID = playerID } });
+            lock (raising)
+                if (PlayerCreated != null)
+                    PlayerCreated(this, new PlayerCreatedEventArgs { Message = new PlayerMessage { PlayerID = playerID } });
         }
 
         internal static void Start(ThreadStart work)
