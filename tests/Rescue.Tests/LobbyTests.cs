@@ -221,7 +221,8 @@ namespace Rescue.Tests
         {
             Assert.True(bob.OrderSquadToInteractWithObject(2103, Engine.Characters.Squads.AbstractSquad.SquadOrders.OpenCloseDoor));
             Func<Engine.Engine, Door> door = e => (Door)Sim.Get<Dictionary<int, CustomObject>>(e, "objects")[2103];
-            Assert.True(lobby.Until(() => lobby.All.All(e => door(e).DoorState == Door.DoorStates.Open), 40));
+            // Only the ordering trainee ticks, so its squad walks at full speed; the others take the change from the network.
+            Assert.True(Sim.Until(() => lobby.All.All(e => door(e).DoorState == Door.DoorStates.Open), 40, bob));
         }
 
         [Fact]
