@@ -91,6 +91,7 @@ namespace Irrlicht
             CursorControl = new ICursorControl(this);
             FileSystem = new IFileSystem();
             Window.Show();
+            Window.Activate();
             active = true;
         }
 
@@ -201,6 +202,7 @@ namespace Irrlicht
             Canvas.MouseMove += (s, e) => Mouse(MouseInputEvent.MouseMoved, e.Location);
             Canvas.MouseDown += (s, e) => { if (e.Button == MouseButtons.Left) Mouse(MouseInputEvent.LMousePressedDown, e.Location); };
             Controls.Add(Canvas);
+            KeyDown += (s, e) => Down(e.KeyCode);
             KeyUp += (s, e) => { held.Remove(e.KeyCode); Key(e.KeyCode, false); };
             FormClosed += (s, e) => device.Closed();
         }
@@ -226,14 +228,22 @@ namespace Irrlicht
             return held.Contains(key);
         }
 
-        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+        /// <summary>
+        /// The arrow keys move the camera rather than the focus between controls.
+        /// </summary>
+        protected override bool ProcessDialogKey(Keys keyData)
         {
             Keys key = keyData & Keys.KeyCode;
-            if (key == Keys.ShiftKey || key == Keys.Shift)
-                key = Keys.ShiftKey;
+            if (key != Keys.Left && key != Keys.Right && key != Keys.Up && key != Keys.Down)
+                return base.ProcessDialogKey(keyData);
+            Down(key);
+            return true;
+        }
+
+        private void Down(Keys key)
+        {
             if (held.Add(key) || key != Keys.ShiftKey)
                 Key(key, true);
-            return key == Keys.Left || key == Keys.Right || key == Keys.Up || key == Keys.Down || base.ProcessCmdKey(ref msg, keyData);
         }
 
         private void Key(Keys key, bool down)
