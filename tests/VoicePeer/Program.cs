@@ -1,5 +1,5 @@
-// Test helper: the trainee's side of the voice room, in its own process, since Sys.Net keeps one
-// Session a process. Usage: VoicePeer <host address> <port> <seconds>
+// Test helper: one side of the voice room in its own process, since Sys.Net keeps one Session a
+// process. Usage: VoicePeer create <port> <seconds> | VoicePeer join <host address> <port> <seconds>
 using System;
 using System.Threading;
 using Rescue.Voice;
@@ -9,8 +9,11 @@ static class VoicePeer
     static void Main(string[] args)
     {
         VoiceChat voice = new VoiceChat();
-        voice.Join(args[0], int.Parse(args[1]));
-        Thread.Sleep(int.Parse(args[2]) * 1000);
+        if (args[0] == "create")
+            voice.Create(int.Parse(args[1]));
+        else
+            voice.Join(args[1], int.Parse(args[2]));
+        Thread.Sleep(int.Parse(args[args.Length - 1]) * 1000);
         voice.Close();
     }
 }
