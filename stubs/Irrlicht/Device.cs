@@ -192,6 +192,7 @@ namespace Irrlicht
         {
             this.device = device;
             KeyPreview = true;
+            Font = new Font(Font.FontFamily, 7f);
             StartPosition = FormStartPosition.Manual;
             Location = new Point(0, 0);
             if (fullscreen)

@@ -335,6 +335,9 @@ namespace Irrlicht.GUI
                 canvas.SuspendLayout();
                 elements.RemoveAll(e => !e.Apply(canvas));
                 canvas.ResumeLayout();
+                // Keys keep reaching the window when the control that had the focus is removed.
+                if (!device.Window.ContainsFocus)
+                    device.Window.Focus();
             }
         }
     }
