@@ -74,7 +74,6 @@ namespace Irrlicht
 
     public class IrrlichtDevice : IDisposable
     {
-        internal readonly object Sync = new object();
         internal readonly DeviceWindow Window;
         private readonly Queue<Event> events = new Queue<Event>();
         private readonly Stopwatch clock = Stopwatch.StartNew();
@@ -249,8 +248,7 @@ namespace Irrlicht
 
         private void Key(Keys key, bool down)
         {
-            KeyCode code = (KeyCode)(int)(key == Keys.ShiftKey ? Keys.ShiftKey : key);
-            device.Post(new Event { Type = EventType.KeyInput, Key = code, KeyPressedDown = down });
+            device.Post(new Event { Type = EventType.KeyInput, Key = (KeyCode)(int)key, KeyPressedDown = down });
         }
 
         private void Mouse(MouseInputEvent type, Point location)
