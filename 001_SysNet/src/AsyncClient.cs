@@ -63,11 +63,11 @@ namespace Sys.Net
         {
             try
             {
-                // Only a literal IPv4 address works here; host names fail Parse and end in
-                // ConnectError.
-                IPAddress ip = IPAddress.Parse(sourceIP);
-                IPEndPoint endPoint = new IPEndPoint(ip, portNumber);
+                // The socket comes first so that Disconnect has one even when the name fails; a
+                // host name connects to the first IPv4 address it resolves to.
                 primarySocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                IPAddress ip = Array.Find(Dns.GetHostAddresses(sourceIP), a => a.AddressFamily == AddressFamily.InterNetwork);
+                IPEndPoint endPoint = new IPEndPoint(ip, portNumber);
                 primarySocket.Connect(endPoint);
                 state = ClientState.Connected;
 

@@ -219,22 +219,10 @@ namespace Sys.Net {
                     if (ClientDisconnected != null)
                         ClientDisconnected(this, ss);
                     
-                    // A client that closed its side is dropped even while its socket still reports
-                    // connected, so a pending shutdown can finish.
-                    {
+                    if (!connManager.IsConnected(ref ss)) {
                         this.connManager.RemoveClientBySocket(ss.Socket);
                         ss.Clear();
                         ss = null;
-                    }
-
-                    // Only a graceful disconnect finishes a pending shutdown; the exception path
-                    // below never raises Stopped.
-                    if (this.state == ServerState.ShuttingDown && this.connManager.Count == 0) {
-                        this.state = ServerState.Shutdown;
-                        if (StateChanged != null)
-                            StateChanged(this, state);
-                        if (Stopped != null)
-                            Stopped(this, null);
                     }
                 }
             }
@@ -250,6 +238,15 @@ namespace Sys.Net {
                     ss.Clear();
                     ss = null;
                 }
+            }
+
+            // A graceful or a failed disconnect of the last client finishes a pending shutdown.
+            if (this.state == ServerState.ShuttingDown && this.connManager.Count == 0) {
+                this.state = ServerState.Shutdown;
+                if (StateChanged != null)
+                    StateChanged(this, state);
+                if (Stopped != null)
+                    Stopped(this, null);
             }
         }
 

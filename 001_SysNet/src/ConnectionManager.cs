@@ -134,7 +134,8 @@ namespace Sys.Net
 			try
 			{
 				Lock ( );
-				return sm . Socket . Connected ;
+				// A socket whose peer has closed is readable with nothing to read.
+				return sm . Socket . Connected && ! ( sm . Socket . Poll ( 0 , SelectMode . SelectRead ) && sm . Socket . Available == 0 ) ;
 			}
 			catch
 			{

@@ -29,7 +29,7 @@ namespace Rescue.Tests
             using (Process host = Peer("create 19898 6", hostIn, hostOut))
             {
                 Thread.Sleep(1500);
-                using (Process trainee = Peer("join 127.0.0.1 19898 3", traineeIn, traineeOut))
+                using (Process trainee = Peer("join localhost 19898 3", traineeIn, traineeOut))
                     Assert.True(trainee.WaitForExit(20000));
                 Assert.True(host.WaitForExit(20000));
             }

@@ -47,6 +47,21 @@ namespace SysNet.Tests
         }
 
         [Fact]
+        public void ClosingWithAClientStillJoinedEndsAndHostNamesJoin()
+        {
+            Session.Init();
+            Assert.True(Session.Create("room", 19778, (packet, sender) => { }));
+            Assert.True(Session.Join("by name", "localhost", 19778, packet => { }));
+            Assert.True(Wait(() => Session.OpenSessionClients["room"].Count == 1));
+            Assert.True(System.Threading.Tasks.Task.Run(() => Session.Close("room")).Wait(5000));
+            Session.Leave("by name");
+
+            Assert.False(Session.Join("nowhere", "no-such-host.invalid", 19778, packet => { }));
+            Session.Leave("nowhere");
+            Assert.Empty(Session.JoinedSessions);
+        }
+
+        [Fact]
         public void J23_NetworkStatsNameThisHost()
         {
             Assert.Equal(Dns.GetHostName(), NetworkStats.MyHostName);

@@ -78,9 +78,8 @@ namespace Rescue.Engine
             this.clientNetwork = new CustomClient(this);
             this.clientNetwork.TryToConnect(hostIP, userName);
             this.itsName = userName;
-            // The voice room takes only a literal IPv4 address, so a host name is resolved first.
             voiceChatManager = new VoiceChat();
-            voiceChatManager.Join(Array.Find(System.Net.Dns.GetHostAddresses(hostIP), a => a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork).ToString(), SharedCode.VoicePort);
+            voiceChatManager.Join(hostIP, SharedCode.VoicePort);
         }
         #region push
         public void ChangeObjectPosition(int ID, Vector position, Vector rotation)
