@@ -134,7 +134,8 @@ namespace Irrlicht
                 return false;
             active = Window.Visible && Window.WindowState != FormWindowState.Minimized;
             GUIEnvironment.Apply();
-            while (true)
+            // A device that the program closes from one of its events finishes this frame.
+            while (!closed)
             {
                 Event e;
                 lock (events)
@@ -145,13 +146,12 @@ namespace Irrlicht
                 }
                 if (EventReceiver != null)
                     EventReceiver.OnEvent(e);
-                if (closed)
-                    return false;
             }
             long now = Milliseconds;
-            SceneManager.Animate(now, (now - lastRun) / 1000f, Window);
+            if (!closed)
+                SceneManager.Animate(now, (now - lastRun) / 1000f, Window);
             lastRun = now;
-            return !closed;
+            return true;
         }
 
         public void CloseDevice()
@@ -191,7 +191,7 @@ namespace Irrlicht
         {
             this.device = device;
             KeyPreview = true;
-            Font = new Font(Font.FontFamily, 7f);
+            Font = new Font(Font.FontFamily, 6f);
             StartPosition = FormStartPosition.Manual;
             Location = new Point(0, 0);
             if (fullscreen)
@@ -273,11 +273,16 @@ namespace Irrlicht
             painter.Clear(background);
         }
 
+        private static System.Drawing.Rectangle ToRectangle(Rect r)
+        {
+            return System.Drawing.Rectangle.FromLTRB(Math.Min(r.X1, r.X2), Math.Min(r.Y1, r.Y2), Math.Max(r.X1, r.X2), Math.Max(r.Y1, r.Y2));
+        }
+
         public void Rectangle(System.Drawing.Color color, Rect r, bool filled)
         {
             if (painter == null)
                 return;
-            System.Drawing.Rectangle area = System.Drawing.Rectangle.FromLTRB(Math.Min(r.X1, r.X2), Math.Min(r.Y1, r.Y2), Math.Max(r.X1, r.X2), Math.Max(r.Y1, r.Y2));
+            System.Drawing.Rectangle area = ToRectangle(r);
             using (Brush b = new SolidBrush(color))
             using (Pen p = new Pen(color))
             {
@@ -286,6 +291,17 @@ namespace Irrlicht
                 else
                     painter.DrawRectangle(p, area);
             }
+        }
+
+        /// <summary>
+        /// A disabled button, drawn into the frame.
+        /// </summary>
+        public void DisabledButton(Rect r, string text)
+        {
+            if (painter == null)
+                return;
+            ControlPaint.DrawButton(painter, ToRectangle(r), ButtonState.Inactive);
+            TextRenderer.DrawText(painter, text, Font, ToRectangle(r), SystemColors.GrayText, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
         }
 
         public void Marker(PointF at, string label, System.Drawing.Color color)

@@ -160,6 +160,16 @@ namespace Irrlicht.GUI
         {
         }
 
+        /// <summary>
+        /// The program uses disabled buttons only as backgrounds: they are drawn into the frame
+        /// rather than standing above it as controls.
+        /// </summary>
+        public void DrawInto(DeviceWindow window)
+        {
+            if (control is Button && visible && !enabled)
+                window.DisabledButton(position, text);
+        }
+
         private void Change(Action change)
         {
             lock (gui.Sync)
@@ -195,7 +205,7 @@ namespace Irrlicht.GUI
                 control.BringToFront();
             }
             control.Bounds = System.Drawing.Rectangle.FromLTRB(position.X1, position.Y1, position.X2, position.Y2);
-            control.Visible = visible;
+            control.Visible = visible && (enabled || !(control is Button));
             control.Enabled = enabled;
             ListBox list = control as ListBox;
             if (list != null)
@@ -269,6 +279,9 @@ namespace Irrlicht.GUI
 
         public void DrawAll()
         {
+            lock (Sync)
+                foreach (Element e in elements)
+                    e.DrawInto(device.Window);
         }
 
         public IGUIElement AddButton(Rect rect, IGUIElement parent, int id, string text)
@@ -278,7 +291,7 @@ namespace Irrlicht.GUI
 
         public IGUIStaticText AddStaticText(string text, Rect rect, bool border, bool wordWrap, IGUIElement parent, int id)
         {
-            return Add(new Element(this, id, text, rect, () => new Label { BorderStyle = border ? BorderStyle.FixedSingle : BorderStyle.None, BackColor = System.Drawing.Color.Transparent, ForeColor = System.Drawing.Color.White }));
+            return Add(new Element(this, id, text, rect, () => new Label { BorderStyle = border ? BorderStyle.FixedSingle : BorderStyle.None, BackColor = border ? System.Drawing.Color.Black : System.Drawing.Color.Transparent, ForeColor = System.Drawing.Color.White }));
         }
 
         public IGUIStaticText AddStaticText(string text, Rect rect, bool border)
@@ -288,7 +301,7 @@ namespace Irrlicht.GUI
 
         public IGUIElement AddEditBox(string text, Rect rect, bool border, IGUIElement parent, int id)
         {
-            return Add(new Element(this, id, text, rect, () => new TextBox { Multiline = true, BackColor = System.Drawing.Color.White, ForeColor = System.Drawing.Color.Black, BorderStyle = border ? BorderStyle.FixedSingle : BorderStyle.None }));
+            return Add(new Element(this, id, text, rect, () => new TextBox { AutoSize = false, BackColor = System.Drawing.Color.White, ForeColor = System.Drawing.Color.Black, BorderStyle = border ? BorderStyle.FixedSingle : BorderStyle.None }));
         }
 
         public IGUIListBox AddListBox(Rect rect, IGUIElement parent, int id, bool drawBackground)

@@ -1,3 +1,5 @@
+using System.Drawing;
+using System.Windows.Forms;
 using Irrlicht;
 using Irrlicht.GUI;
 using Rescue.Engine;
@@ -41,23 +43,39 @@ namespace Rescue.Tests
             IGUIListBox list = Sim.Get<IGUIListBox>(menu, "lb_resolution");
             Assert.Equal(4, list.ItemCount);
             IrrlichtDevice old = Sim.Device(e);
-            Sim.Pick(e, list, 0);
+            PickResolution(e, list, 0);
             Assert.NotSame(old, Sim.Device(e));
-            Assert.Equal(1024, Options.ScreenWidth);
-            Assert.Equal(768, Options.ScreenHeight);
-            Assert.True(Sim.Until(() => !old.Run(), 5));
+            Assert.False(old.Run());
+            Assert.Equal(new Size(1024, 768), Window(e).ClientSize);
 
             menu = Menu(e);
             Sim.Click(e, Sim.Get<IGUIElement>(menu, "bt_options"));
             Sim.Click(e, Sim.Get<IGUIElement>(menu, "bt_graphOpt"));
-            Sim.Pick(e, Sim.Get<IGUIListBox>(menu, "lb_resolution"), 3);
+            PickResolution(e, Sim.Get<IGUIListBox>(menu, "lb_resolution"), 3);
             Assert.False(Options.IsWindowed);
-            Assert.Equal(1280, Options.ScreenWidth);
-            Assert.Equal(800, Options.ScreenHeight);
+            Assert.Equal(new Size(1280, 800), Window(e).ClientSize);
+            Assert.Equal(FormBorderStyle.None, Window(e).FormBorderStyle);
             Sim.Key(e, KeyCode.Escape);
             Options.IsWindowed = true;
             Options.ScreenWidth = 800;
             Options.ScreenHeight = 600;
+        }
+
+        /// <summary>
+        /// The pick reaches the program through the device's Run(), which the engine's tick drives;
+        /// the engine stays in the menu on the new device.
+        /// </summary>
+        static void PickResolution(Engine.Engine e, IGUIListBox list, int index)
+        {
+            list.Selected = index;
+            Sim.Post(e, new Event { Type = EventType.GUIEvent, GUIEventType = GUIEvent.ListBoxChanged, GUIEventCaller = list });
+            Sim.Run(0.3, e);
+            Assert.Equal(Engine.Engine.States.Menu, e.State);
+        }
+
+        static Form Window(Engine.Engine e)
+        {
+            return Sim.Get<Form>(Sim.Device(e), "Window");
         }
 
         [Fact]

@@ -133,6 +133,16 @@ namespace Rescue.Tests
             Send(e, new Event { Type = EventType.GUIEvent, GUIEventType = GUIEvent.ListBoxChanged, GUIEventCaller = list });
         }
 
+        /// <summary>
+        /// Queues an event on the device, as its window does, and ticks the engine once, so the
+        /// event reaches the program through the device's own Run().
+        /// </summary>
+        public static void Post(Engine.Engine e, Event ev)
+        {
+            typeof(IrrlichtDevice).GetMethod("Post", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Device(e), new object[] { ev });
+            e.Tick();
+        }
+
         public static void Key(Engine.Engine e, KeyCode key, bool down = true)
         {
             Send(e, new Event { Type = EventType.KeyInput, Key = key, KeyPressedDown = down });
