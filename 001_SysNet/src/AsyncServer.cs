@@ -69,8 +69,10 @@ namespace Sys.Net {
             if (StateChanged != null)
                 StateChanged(this, state);
 
-            // Wakes the accept loop so it can see shuttingDown and leave; the flag must be set
-            // first or the loop would just post another accept.
+            // Closing the listening socket frees the port and ends the pending accept. Then the
+            // accept loop wakes, sees shuttingDown and leaves; the flag must be set first or the
+            // loop would just post another accept.
+            this.primarySocket.Close();
             this.threadBlocker.Set();
             // With no clients left, nothing else will move the state to Shutdown, so it happens
             // here; otherwise the last graceful disconnect in OnRecieveData does it.

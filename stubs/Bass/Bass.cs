@@ -117,16 +117,21 @@ namespace Un4seen.Bass
             }
         }
 
+        /// <summary>
+        /// A stopped recording calls its procedure no more once this returns.
+        /// </summary>
         public static bool BASS_ChannelStop(int handle)
         {
+            Channel c;
             lock (sync)
             {
-                Channel c;
                 if (!channels.TryGetValue(handle, out c))
                     return false;
                 c.Playing = false;
-                return true;
             }
+            if (c.Worker != null && c.Worker != Thread.CurrentThread)
+                c.Worker.Join();
+            return true;
         }
 
         public static bool BASS_StreamFree(int handle)

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -17,6 +18,7 @@ namespace Rescue.Tests
         {
             Thread main = new Thread(() => typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new[] { "TraineeSingle" } }));
             Sim.SetProgramEngine(null);
+            int from = Sim.Output.Length;
             main.Start();
             FieldInfo field = typeof(Program).GetField("engine", BindingFlags.NonPublic | BindingFlags.Static);
             Assert.True(Sim.Until(() => field.GetValue(null) != null, 10));
@@ -25,6 +27,9 @@ namespace Rescue.Tests
             Assert.Equal(Engine.Engine.States.Running, e.State);
             Assert.Equal(UserTypes.Policeman, Sim.Get<PlayingCharacter>(e, "player").UserType);
             Assert.Null(Sim.Get(e, "clientNetwork"));
+            string[] sounds = Sim.Output.Substring(from).Split('\n').Where(l => l.StartsWith("irrKlang: play")).ToArray();
+            Assert.Equal(new[] { "irrKlang: play ../../Media/audio/usa_07.wav looped", "irrKlang: play ../../Media/audio/ambulance.wav looped" }, sounds.Skip(sounds.Length - 2).Select(l => l.Trim()));
+            Assert.DoesNotContain(sounds, l => l.Contains("usa_01"));
             Program.Exit();
             Assert.True(main.Join(10000));
 

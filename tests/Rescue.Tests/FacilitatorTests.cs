@@ -98,11 +98,14 @@ namespace Rescue.Tests
             Sim.Click(s.E, s.Panel.bt_walkthrough);
             Assert.Same(s.Panel.bt_walkthrough, s.Panel.selectedview);
 
-            ISceneNode roof = s.Game.GetChildNodeByID(MapIDs.CatiID), door = s.Game.GetChildNodeByID(2101);
-            Sim.Key(s.E, KeyCode.Key3);
+            ISceneNode roof = s.Game.GetChildNodeByID(MapIDs.CatiID), upper = s.Game.GetChildNodeByID(MapIDs.UstKatID), door = s.Game.GetChildNodeByID(2101);
+            Sim.Key(s.E, KeyCode.Key2);
+            Assert.False(upper.Visible);
             Assert.False(roof.Visible);
             Sim.Key(s.E, KeyCode.Key2);
-            Assert.True(roof.Visible);
+            Assert.True(upper.Visible && roof.Visible);
+            Sim.Key(s.E, KeyCode.Key3);
+            Assert.False(roof.Visible);
             Sim.Key(s.E, KeyCode.Key1);
             Assert.False(door.Visible);
             Sim.Key(s.E, KeyCode.Key1);
@@ -124,6 +127,17 @@ namespace Rescue.Tests
             s.Order(s.Panel.bt_police, 2101, "break");
             Assert.True(s.Until(() => s.Get<Door>(2101).DoorState == Door.DoorStates.Open));
             Assert.Equal(new Vector3D(-12345, -12345, -12345), s.Game.GetChildNodeByID(2101).Position);
+
+            AbstractSquad police = SquadTests.Squad(s.E, "policeman"), bomber = SquadTests.Squad(s.E, "bomberman");
+            s.Order(s.Panel.bt_police, 2103, "go");
+            Sim.Run(3, s.E);
+            s.Order(s.Panel.bt_bomberman, 2113, "go");
+            Assert.True(s.Until(() => At(police, 2103) && At(bomber, 2113)));
+        }
+
+        static bool At(AbstractSquad squad, int id)
+        {
+            return squad.ObjectAtCurrentNode != null && squad.ObjectAtCurrentNode.ID == id;
         }
 
         [Fact]
@@ -143,6 +157,11 @@ namespace Rescue.Tests
             Sim.Click(s.E, s.Panel.bt_savecivil);
             Assert.True(s.Get<Civilian>(2620).HasRescued);
             Assert.False(s.Game.GetChildNodeByID(2620).Visible);
+            Sim.Run(0.2, s.E);
+            Assert.Equal(-1, s.Panel.l_civils.Selected);
+            s.Select(s.Panel.l_civils, 2621);
+            Sim.Click(s.E, s.Panel.bt_savecivil);
+            Assert.True(s.Get<Civilian>(2621).HasRescued);
 
             Fire fire = s.PlaceFire();
             Sim.Run(0.2, s.E);

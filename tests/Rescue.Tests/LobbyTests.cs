@@ -159,8 +159,13 @@ namespace Rescue.Tests
             foreach (Engine.Engine t in lobby.Trainees)
             {
                 Assert.False(start.Enabled);
-                Sim.Click(t, Lobby.Rows(t).First(r => r.userID == ID(t)).b_ready);
+                IGUIElement ready = Lobby.Rows(t).First(r => r.userID == ID(t)).b_ready;
+                Sim.Click(t, ready);
+                // A double click sends "ready" twice before the echo comes back.
+                if (t == alice)
+                    Sim.Click(t, ready);
                 Assert.True(lobby.Until(() => Lobby.Rows(host).First(r => r.userID == ID(t)).isready));
+                lobby.Until(() => false, 0.5);
             }
             Assert.True(start.Enabled);
             Assert.True(lobby.Until(() => lobby.Trainees.All(t => Lobby.Rows(t).All(r => r.isready))));

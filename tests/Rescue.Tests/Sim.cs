@@ -127,10 +127,15 @@ namespace Rescue.Tests
             Send(e, new Event { Type = EventType.GUIEvent, GUIEventType = GUIEvent.ButtonClicked, GUIEventCaller = element });
         }
 
+        /// <summary>
+        /// A click on the row that the list already highlights is "selected again", as the
+        /// device's list reports it.
+        /// </summary>
         public static void Pick(Engine.Engine e, IGUIListBox list, int index)
         {
+            GUIEvent type = list.Selected == index ? GUIEvent.ListBoxSelectedAgain : GUIEvent.ListBoxChanged;
             list.Selected = index;
-            Send(e, new Event { Type = EventType.GUIEvent, GUIEventType = GUIEvent.ListBoxChanged, GUIEventCaller = list });
+            Send(e, new Event { Type = EventType.GUIEvent, GUIEventType = type, GUIEventCaller = list });
         }
 
         /// <summary>

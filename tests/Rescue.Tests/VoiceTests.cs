@@ -26,12 +26,14 @@ namespace Rescue.Tests
             File.WriteAllBytes(hostIn, Enumerable.Repeat((byte)0x11, 88200).ToArray());
             File.WriteAllBytes(traineeIn, Enumerable.Repeat((byte)0x22, 88200).ToArray());
 
-            using (Process host = Peer("create 19898 6", hostIn, hostOut))
+            // The host closes the room while three trainees are still in it and all are talking.
+            using (Process host = Peer("create 19898 4", hostIn, hostOut))
             {
                 Thread.Sleep(1500);
-                using (Process trainee = Peer("join localhost 19898 3", traineeIn, traineeOut))
-                    Assert.True(trainee.WaitForExit(20000));
-                Assert.True(host.WaitForExit(20000));
+                Process[] trainees = { Peer("join localhost 19898 8", traineeIn, traineeOut), Peer("join localhost 19898 8", traineeIn, ""), Peer("join localhost 19898 8", traineeIn, "") };
+                Assert.True(host.WaitForExit(10000));
+                Assert.Equal(0, host.ExitCode);
+                Assert.All(trainees, t => Assert.True(t.WaitForExit(20000)));
             }
             Assert.Contains((byte)0x22, File.ReadAllBytes(hostOut));
             Assert.Contains((byte)0x11, File.ReadAllBytes(traineeOut));

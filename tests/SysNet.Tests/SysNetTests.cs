@@ -44,6 +44,12 @@ namespace SysNet.Tests
             Assert.False(Session.JoinedSessions.ContainsKey("guest"));
             Session.Close("host");
             Assert.False(Session.OpenSessions.ContainsKey("host"));
+
+            // A closed session frees its port.
+            Assert.False(Session.Join("late", "127.0.0.1", 19777, packet => { }));
+            Session.Leave("late");
+            Assert.True(Session.Create("host", 19777, (packet, sender) => { }));
+            Session.Close("host");
         }
 
         [Fact]

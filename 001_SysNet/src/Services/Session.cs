@@ -103,9 +103,9 @@ namespace Sys.Net.Services
             {
                 server.ShutDown();
             }
-            // Spins with no wait or timeout until the server reports Shutdown, blocking the
-            // calling thread.
-            while (server.State != ServerState.Shutdown) { }
+            // Waits, with no timeout, until the server reports Shutdown, blocking the calling
+            // thread.
+            while (server.State != ServerState.Shutdown) { System.Threading.Thread.Sleep(1); }
             // Handlers are detached only after shutdown so late disconnect events still find their
             // client list.
             server.ClientConnected -= new AsyncServer.AsyncServerClientCallBack(server_ClientConnected);

@@ -96,7 +96,6 @@ namespace Rescue.Engine
             player.IsReady = isReady;
             clientNetwork.SendReady(isReady);
         }
-        private UserTypes hostOrdersUserType;
         #endregion
         #endregion
 
@@ -570,7 +569,7 @@ namespace Rescue.Engine
         }
         /// <summary>
         /// An order pushed from a client is only recorded here. OrderGivenByAnother makes
-        /// TickOnRunState tick that squad so it carries the order out. Other user types have no
+        /// the squad's tick carry the order out. Other user types have no
         /// squad, so the order is dropped.
         /// </summary>
         public void SquadOrderedTo2(UserTypes userType, int objeID, AbstractSquad.SquadOrders order)
@@ -1302,6 +1301,7 @@ namespace Rescue.Engine
             {
                 case Program.Modes.Normal:
                     state = States.Menu;
+                    soundManager.playBaseMusic(Voices.MENU);
                     break;
                 case Program.Modes.TraineeSingle:
                     #region set up the single player trainee (police) scenario
@@ -1335,9 +1335,6 @@ namespace Rescue.Engine
                     ExtensionMethods.LogError(this, "undefined program mode");
                     break;
             }
-            // The menu music starts even in the single modes, after StartSimulation has already
-            // asked for the simulation music.
-            soundManager.playBaseMusic(Voices.MENU);
         }
 
         #region ticks and states of the engine
@@ -1395,17 +1392,11 @@ namespace Rescue.Engine
             {
                 foreach (PlayingCharacter pc in players)
                 {
-                    // The host ticks only two kinds of squad: the one whose user type was last
-                    // ordered through OrderSquadToInteractWithObject(UserTypes, ...), and squads
-                    // whose current order came from another party.
-                    if (pc.UserType == hostOrdersUserType || pc.Character.Squad.OrderGivenByAnother)
+                    if (pc.Character.Squad.Tick(this))
                     {
-                        if (pc.Character.Squad.Tick(this))
-                        {
-                            pc.Character.Squad.UpdateVisualChangesOnGraphicsManager(graphicsManager);
-                            if (Timer.HasDotOneSecondPassed)
-                                pc.Character.Squad.UpdateVisualChangesOnNetworkForServer(this);
-                        }
+                        pc.Character.Squad.UpdateVisualChangesOnGraphicsManager(graphicsManager);
+                        if (Timer.HasDotOneSecondPassed)
+                            pc.Character.Squad.UpdateVisualChangesOnNetworkForServer(this);
                     }
                 }
             }
@@ -2192,9 +2183,6 @@ namespace Rescue.Engine
         }
         public void OrderSquadToInteractWithObject(UserTypes userType, int objectID, AbstractSquad.SquadOrders order)
         {
-            // Remembering the ordered user type is what lets TickOnRunState keep ticking this
-            // squad on the host.
-            this.hostOrdersUserType = userType;
             foreach (PlayingCharacter pc in players)
             {
                 if (pc.UserType == userType)

@@ -527,10 +527,6 @@ namespace Rescue.Graphics
                 return;
 
             this.objectcount = objectslist.Count;
-            // Only the selection index of the visible list is saved. It is put back by position,
-            // not by ID, so if items move it may point at a different object, and the other three
-            // lists lose their selection.
-            int selected_temp = this.l_currentlist.Selected;
 
             this.l_doors.Clear();
             this.l_bombs.Clear();
@@ -541,7 +537,10 @@ namespace Rescue.Graphics
             {
                 this.addnewobject(objectslist[i]);
             }
-            this.l_currentlist.Selected = selected_temp;
+            // The selection is put back by the selected object's ID; the other three lists lose
+            // theirs.
+            if (this.selectedobje != null)
+                this.findIndexInList(this.selectedobje.ID, this.l_currentlist);
         }
 
         public void addnewobject(CustomObject newobje)
@@ -573,8 +572,7 @@ namespace Rescue.Graphics
                 return;
 
             // The bomb list is rebuilt every call, because its items hold the remaining time from
-            // GetBombTime, not the name. The selection is restored by index, the same as in
-            // updateobjects.
+            // GetBombTime, not the name. The selection is restored by index.
             int selected_temp = l_bombs.Selected;
             l_bombs.Clear();
 

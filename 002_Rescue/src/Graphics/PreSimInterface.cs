@@ -392,10 +392,10 @@ namespace Rescue.Graphics
         /// <param name="b_ready">if set to <c>true</c> [b_ready].</param>
         internal void ReceiveClientReadyChange(int id, bool b_ready)
         {
-            // The counter moves on every message, even one that repeats the current state.
+            // Only a change of a trainee's state moves the counter.
             for (int a = 0; a < clientWindows.Count; a++)
             {
-                if (clientWindows[a].userID == id)
+                if (clientWindows[a].userID == id && clientWindows[a].isready != b_ready)
                 {
                     if (b_ready) 
                     { 

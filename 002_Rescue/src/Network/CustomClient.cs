@@ -164,9 +164,9 @@ namespace Rescue.Network
             }
             else
             {
-                // Clears the flag, but the timer has already stopped. Polling stays off until
-                // TryToConnect is called again.
+                // The search goes on, so the trainee joins once the host answers.
                 connected = false;
+                t.Start();
             }
         }
 

@@ -71,10 +71,12 @@ namespace Rescue.Voice
 
         }
         /// <summary>
-        /// Ends the voice session: a joiner leaves the room, a creator closes it.
+        /// Ends the voice session: recording and playback stop, then a joiner leaves the room and
+        /// a creator closes it.
         /// </summary>
         public void Close()
         {
+            networker_Stop(null, null);
             if (joiningSession)
                 networker.Leave();
             else
