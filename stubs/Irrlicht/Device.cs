@@ -300,8 +300,9 @@ namespace Irrlicht
         {
             if (painter == null)
                 return;
-            ControlPaint.DrawButton(painter, ToRectangle(r), ButtonState.Inactive);
-            TextRenderer.DrawText(painter, text, Font, ToRectangle(r), SystemColors.GrayText, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+            System.Drawing.Rectangle area = ToRectangle(r);
+            ControlPaint.DrawButton(painter, area, ButtonState.Inactive);
+            TextRenderer.DrawText(painter, text, Font, area, SystemColors.GrayText, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
         }
 
         public void Marker(PointF at, string label, System.Drawing.Color color)
