@@ -1793,6 +1793,9 @@ namespace Rescue.Engine
                 soundManager.playBaseMusic(Voices.SIMULATION);
                 soundManager.playLooping(Voices.AMBULANCE, 0.05f);
             }
+            // On a trainee this runs on the network's thread, so Running comes last, once the
+            // player's leader exists; the main thread's Tick may run at any time.
+            State = States.Running;
         }
         /// <summary>
         /// The host starts the game: it tells the clients to start first, then builds the world

@@ -147,7 +147,8 @@ namespace Rescue.Graphics
         }
 
         /// <summary>
-        /// The game view is built before the state becomes Running, so Tick never runs a null game.
+        /// Builds the game view only. The engine's StartSimulation methods set Running last, once the
+        /// world and the players' leaders exist, so Tick never runs a null game.
         /// </summary>
         private void BeginGame(UserTypes type, bool[] isPlayerOnline)
         {
@@ -163,7 +164,6 @@ namespace Rescue.Graphics
             }
             else
             { game = new GameGraphics(playerType, this, isPlayerOnline, null, clientEngine); }
-            clientEngine.State = Engine.Engine.States.Running;
         }
 
         public void BeginGame(UserTypes type, out WayPoint rootWayPointNode, out List<WayPoint> wayPointList, out List<CustomObject> gameObjects, bool[] isPlayerOnline)
