@@ -221,9 +221,11 @@ namespace Sys.Net {
                     if (ClientDisconnected != null)
                         ClientDisconnected(this, ss);
                     
+                    // The socket is closed before the client leaves the count, so a finished
+                    // shutdown has no socket left closing.
                     if (!connManager.IsConnected(ref ss)) {
-                        this.connManager.RemoveClientBySocket(ss.Socket);
                         ss.Clear();
+                        this.connManager.RemoveClientBySocket(client);
                         ss = null;
                     }
                 }
@@ -236,8 +238,8 @@ namespace Sys.Net {
                 // ss is null when the cast of AsyncState failed, and then this line throws out of
                 // the catch block.
                 if (!connManager.IsConnected(ref ss)) {
-                    this.connManager.RemoveClientBySocket(ss.Socket);
                     ss.Clear();
+                    this.connManager.RemoveClientBySocket(client);
                     ss = null;
                 }
             }
@@ -262,8 +264,9 @@ namespace Sys.Net {
             } catch (SocketException) {
                 //Client disconnected ungracefully
                 if (!connManager.IsConnected(ref sm)) {
-                    this.connManager.RemoveClientBySocket(sm.Socket);
+                    Socket socket = sm.Socket;
                     sm.Clear();
+                    this.connManager.RemoveClientBySocket(socket);
                     sm = null;
                 }
             }

@@ -84,6 +84,8 @@ namespace Sys.Net
 		/// </summary>
 		public void Clear ( )
 		{
+			// A second thread clearing at once waits until the first has closed the socket.
+			lock ( this )
 			try
 			{
 				try
