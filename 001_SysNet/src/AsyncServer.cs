@@ -75,7 +75,7 @@ namespace Sys.Net {
             this.primarySocket.Close();
             this.threadBlocker.Set();
             // With no clients left, nothing else will move the state to Shutdown, so it happens
-            // here; otherwise the last graceful disconnect in OnRecieveData does it.
+            // here; otherwise the last client's disconnect, graceful or not, in OnRecieveData does it.
             if(this.connManager.Count == 0) {  // If there are no active connections
                 state = ServerState.Shutdown;
                 if (StateChanged != null) 
