@@ -73,13 +73,17 @@ namespace Sys.Net.Services
         {
             AsyncServer currentServer = sender as AsyncServer;
             // Looks up the client list by ServiceName, which Create sets to the sessionID key.
-            session.serverClients[currentServer.ServiceName].Remove(socket);
+            // Several clients can disconnect at once on pool threads, so the lists are changed
+            // under a lock.
+            lock (session.serverClients)
+                session.serverClients[currentServer.ServiceName].Remove(socket);
         }
 
         private static void server_ClientConnected(object sender, SocketManager socket)
         {
             AsyncServer currentServer = sender as AsyncServer;
-            session.serverClients[currentServer.ServiceName].Add(socket);
+            lock (session.serverClients)
+                session.serverClients[currentServer.ServiceName].Add(socket);
         }
 
         private static void server_RecievedClientMessage(object sender, SocketManager socket, byte[] message)
