@@ -148,7 +148,8 @@ namespace Sys.Net {
 
             // Shutdown on both directions makes each pending receive complete with zero bytes or
             // an exception, which drives the per-client cleanup in OnRecieveData. A client whose
-            // socket that cleanup has already closed, but which is still in the count, is passed over.
+            // socket that cleanup has already closed, though it is still in the count, is passed
+            // over.
             for(int i = 0; i < this.connManager.Count; i++) {
                 SocketHolder holder = this.connManager.ClientArray[i];
                 try {
