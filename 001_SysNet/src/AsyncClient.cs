@@ -84,6 +84,7 @@ namespace Sys.Net
             }
             catch (Exception error)
             {
+                primarySocket.Close();
                 if (ConnectError != null)
                 {
                     byte[] temporaryBuffer = System.Text.Encoding.Unicode.GetBytes(error.Message);
@@ -99,9 +100,9 @@ namespace Sys.Net
         /// <param name="client"> socket to recieve the data from </param>
         private void Recieve(Socket client)
         {
-            // Stays null if the SocketManager constructor throws, which makes the SocketException
-            // handler dereference null.
-            SocketManager socketManager = null;
+            // The field, which the SocketManager property hands out; it stays null if the
+            // SocketManager constructor throws, which makes the SocketException handler dereference null.
+            socketManager = null;
             try
             {
 
@@ -146,8 +147,11 @@ namespace Sys.Net
 
                 if (bytesRead > 0)
                 {
+                    // Handlers get only the bytes this read brought, not the whole buffer.
+                    byte[] message = new byte[bytesRead];
+                    Array.Copy(socketManager.Buffer, message, bytesRead);
                     if (RecievedMessage != null)
-                        RecievedMessage(this, socketManager.Buffer);
+                        RecievedMessage(this, message);
 
                     // The next read is issued only after handlers return, so a slow handler delays
                     // all further receives, and the same buffer is overwritten.

@@ -126,7 +126,9 @@ namespace Sys.Net {
             }
             catch (Exception exc) {
                 // Bind or Listen failures, such as a port already in use, end up here with only
-                // the message text passed on.
+                // the message text passed on; the socket that failed is closed.
+                if (this.primarySocket != null)
+                    this.primarySocket.Close();
                 if (StartFailure != null)
                     StartFailure(this, exc.Message);
                 return false;
@@ -137,24 +139,33 @@ namespace Sys.Net {
             while (!shuttingDown) {
                 // Reset before BeginAccept so the wait only ends on a later accept callback or on
                 // ShutDown; a Set left over from the previous accept would otherwise let the loop
-                // post a second accept at once.
+                // post a second accept at once. A ShutDown that comes before BeginAccept has
+                // closed the socket, so BeginAccept fails and the loop ends.
                 threadBlocker.Reset();
                 //Listen for an incoming client.  
-                primarySocket.BeginAccept(new AsyncCallback(OnClientAccept), primarySocket);
+                try {
+                    primarySocket.BeginAccept(new AsyncCallback(OnClientAccept), primarySocket);
+                } catch (ObjectDisposedException) {
+                    break;
+                }
 
                 //Contine executions when a client connects, or when the primary socket is shut down
                 threadBlocker.WaitOne();
             }
 
             // Shutdown on both directions makes each pending receive complete with zero bytes or
-            // an exception, which drives the per-client cleanup in OnRecieveData. A client whose
-            // socket that cleanup has already closed, though it is still in the count, is passed
+            // an exception, which drives the per-client cleanup in OnRecieveData. That cleanup
+            // removes clients meanwhile, so the loop walks a copy taken under the list's lock. A
+            // client whose socket the cleanup has already closed, or whose peer is gone, is passed
             // over.
-            for(int i = 0; i < this.connManager.Count; i++) {
-                SocketHolder holder = this.connManager.ClientArray[i];
+            SocketHolder[] holders;
+            lock (this.connManager)
+                holders = this.connManager.ClientArray.ToArray();
+            foreach (SocketHolder holder in holders) {
                 try {
                     holder.Socket.Shutdown(SocketShutdown.Both);
                 } catch (ObjectDisposedException) {
+                } catch (SocketException) {
                 }
             }
         }
@@ -215,8 +226,12 @@ namespace Sys.Net {
                 
                 //If the client was recieving data
                 if (bytesRead > 0) {
-                    if (RecievedClientMessage != null)
-                        this.RecievedClientMessage(this, ss, ss.Buffer);
+                    if (RecievedClientMessage != null) {
+                        // Handlers get only the bytes this read brought, not the whole buffer.
+                        byte[] message = new byte[bytesRead];
+                        Array.Copy(ss.Buffer, message, bytesRead);
+                        this.RecievedClientMessage(this, ss, message);
+                    }
                     //Begin recieving more data 
                     client.BeginReceive(ss.Buffer, 0, SocketManager.BUFFER_SIZE, SocketFlags.None,
                                         new AsyncCallback(this.OnRecieveData), ss);
@@ -266,7 +281,7 @@ namespace Sys.Net {
                 sm.Socket.Send(byteData);
                 if (SentClientMessage != null)
                     SentClientMessage(this, sm, byteData);
-            } catch (SocketException) {
+            } catch (SocketException exc) {
                 //Client disconnected ungracefully
                 if (!connManager.IsConnected(ref sm)) {
                     Socket socket = sm.Socket;
@@ -274,6 +289,8 @@ namespace Sys.Net {
                     this.connManager.RemoveClientBySocket(socket);
                     sm = null;
                 }
+                if (ServerError != null)
+                    ServerError(this, exc.Message);
             }
             catch (Exception exc) {
                 if (ServerError != null)

@@ -79,8 +79,9 @@ namespace Sys.Net
 		}
 
 		/// <summary>
-		/// Shutdown is skipped for a socket that is no longer connected; any other failure surfaces
-		/// as a generic Exception and leaves the fields set.
+		/// Shutdown is skipped for a socket that is no longer connected, and a shutdown that fails
+		/// because the peer is gone still closes the socket; any other failure surfaces as a
+		/// generic Exception and leaves the fields set.
 		/// </summary>
 		public void Clear ( )
 		{
@@ -92,7 +93,13 @@ namespace Sys.Net
 				{
 					if ( m_Socket != null )
 					{
-						if ( m_Socket.Connected ) m_Socket.Shutdown ( SocketShutdown.Both ) ;
+						try
+						{
+							if ( m_Socket.Connected ) m_Socket.Shutdown ( SocketShutdown.Both ) ;
+						}
+						catch ( SocketException )
+						{
+						}
 						m_Socket.Close    (                       ) ;
 					}
 				}

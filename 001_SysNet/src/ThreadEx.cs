@@ -11,11 +11,13 @@ namespace Sys.Net
     {
       try
       {
-        // Only an explicit Dispose signals and ends the thread; the finalizer call does nothing.
+        // Only an explicit Dispose signals and ends the thread and closes the event; the
+        // finalizer call does nothing.
         if (didUserCallme == true)
         {
           SignalThread();
           TerminateThread(0);
+          m_mre.Close();
         }
       }
       catch
@@ -75,8 +77,14 @@ namespace Sys.Net
         if (suspended)
         {
           // Suspend runs after Start, so the worker may already have run some code before it
-          // pauses.
-          m_Thread.Suspend();
+          // pauses, or have finished, and then there is nothing left to suspend.
+          try
+          {
+            m_Thread.Suspend();
+          }
+          catch (ThreadStateException)
+          {
+          }
         }
         return true;
       }
@@ -93,7 +101,13 @@ namespace Sys.Net
         m_Thread.Start();
         if (suspended)
         {
-          m_Thread.Suspend();
+          try
+          {
+            m_Thread.Suspend();
+          }
+          catch (ThreadStateException)
+          {
+          }
         }
         return true;
       }

@@ -13,7 +13,7 @@ namespace SysNet.Tests
     {
         static string Text(byte[] packet)
         {
-            return Encoding.UTF8.GetString(packet).TrimEnd('\0');
+            return Encoding.UTF8.GetString(packet);
         }
 
         static bool Wait(Func<bool> condition)
@@ -32,7 +32,13 @@ namespace SysNet.Tests
             Assert.True(Session.Create("host", 19777, (packet, sender) => { lock (atServer) atServer.Add(Text(packet)); }));
             Assert.True(Session.Join("guest", "127.0.0.1", 19777, packet => { lock (atClient) atClient.Add(Text(packet)); }));
             Assert.True(Wait(() => Session.OpenSessionClients["host"].Count == 1));
+            Assert.NotNull(Session.JoinedSessions["guest"].SocketManager);
+            // A second session under the same ID fails before its server starts.
+            Assert.False(Session.Create("host", 19779, (packet, sender) => { }));
+            Assert.False(Session.Join("stray", "127.0.0.1", 19779, packet => { }));
+            Session.Leave("stray");
 
+            // Each message arrives as exactly its own bytes.
             Session.SendData(Encoding.UTF8.GetBytes("to server"), "guest");
             Assert.True(Wait(() => atServer.Contains("to server")));
             Session.SendData(Encoding.UTF8.GetBytes("to one"), "host", Session.OpenSessionClients["host"][0]);
@@ -63,8 +69,24 @@ namespace SysNet.Tests
             Session.Leave("by name");
 
             Assert.False(Session.Join("nowhere", "no-such-host.invalid", 19778, packet => { }));
+            Assert.False(Session.Join("nowhere", "no-such-host.invalid", 19778, packet => { }));
             Session.Leave("nowhere");
             Assert.Empty(Session.JoinedSessions);
+        }
+
+        /// <summary>
+        /// A Session that Init has replaced closes its own sessions when it is finalized.
+        /// </summary>
+        [Fact]
+        public void ReplacedSessionClosesItsOwnServerWhenFinalized()
+        {
+            Session.Init();
+            Assert.True(Session.Create("old", 19780, (packet, sender) => { }));
+            Session.Init();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.True(Session.Create("new", 19780, (packet, sender) => { }));
+            Session.Close("new");
         }
 
         [Fact]

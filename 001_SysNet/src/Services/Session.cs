@@ -47,6 +47,9 @@ namespace Sys.Net.Services
         /// </summary>
         public static bool Create(String sessionID, int port, SessionReceiveHandler dataCallback)
         {
+            // A sessionID already open fails before a second server starts.
+            if (session.servers.ContainsKey(sessionID))
+                return false;
             AsyncServer server = new AsyncServer(port);
             server.RecievedClientMessage += new AsyncServer.AsyncServerClientMessageCallBack(server_RecievedClientMessage);
             server.ClientConnected += new AsyncServer.AsyncServerClientCallBack(server_ClientConnected);
@@ -54,8 +57,6 @@ namespace Sys.Net.Services
             server.ServiceName = sessionID;
             if (server.StartServer())
             {
-                // Dictionary.Add throws on a duplicate sessionID, and that happens only after the
-                // server has already started.
                 session.servers.Add(sessionID, server);
                 session.serverReceives.Add(sessionID, dataCallback);
                 session.serverClients.Add(sessionID, new List<SocketManager>());
@@ -124,9 +125,9 @@ namespace Sys.Net.Services
             AsyncClient client = new AsyncClient(ip, port);
             client.RecievedMessage += new AsyncClient.AsyncClientCallBack(client_RecievedMessage);
             // The client is registered before connecting, so a failed connect still leaves the
-            // entry; Leave removes it.
-            session.clients.Add(sessionID, client);
-            session.clientReceives.Add(sessionID, dataCallback);
+            // entry; Leave removes it, and a later Join with the same sessionID replaces it.
+            session.clients[sessionID] = client;
+            session.clientReceives[sessionID] = dataCallback;
             return client.ConnectToServer();
 
         }
@@ -168,9 +169,11 @@ namespace Sys.Net.Services
         {
             if (!session.servers.ContainsKey(sessionID)) return;
             AsyncServer target = session.servers[sessionID];
-            var clientSockets = session.serverClients[sessionID];
-            // Indexed loop over the live list; connect or disconnect events on other threads may
-            // change it during the loop.
+            // Connect and disconnect events change the live list on other threads, so the loop
+            // walks a copy taken under its lock.
+            List<SocketManager> clientSockets;
+            lock (session.serverClients)
+                clientSockets = new List<SocketManager>(session.serverClients[sessionID]);
             for (int i = 0; i < clientSockets.Count; ++i)
             {
                 target.Send(clientSockets[i], packet);
@@ -209,6 +212,10 @@ namespace Sys.Net.Services
 
         public void Dispose()
         {
+            // Close and Leave work on the shared instance, so an instance that Init has replaced
+            // stands in for it while its own sessions end.
+            Session shared = session;
+            session = this;
             if (servers != null)
             {
                 // Keys are copied first because Close and Leave remove entries from the
@@ -227,6 +234,7 @@ namespace Sys.Net.Services
             clients = null;
             clientReceives = null;
             disposed = true;
+            session = shared;
         }
     }
 }
