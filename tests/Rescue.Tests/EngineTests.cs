@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -51,19 +53,41 @@ namespace Rescue.Tests
         }
 
         /// <summary>
-        /// An error box ends the whole program once it is closed, so this runs the program itself,
-        /// in an undefined mode, and answers its box with the Return key.
+        /// An error box ends the whole program once it is closed, so this runs the program itself
+        /// and answers its box with the Return key: once in an undefined mode, and once hosting a
+        /// session whose port is taken.
         /// </summary>
         [Fact]
         public void J21_UnexpectedStateShowsAnErrorBoxAndEnds()
         {
-            ProcessStartInfo start = new ProcessStartInfo("mono", "Rescue.exe 7") { WorkingDirectory = Sim.Bin, UseShellExecute = false, RedirectStandardOutput = true };
+            ErrorBoxEndsTheProgram("7", "Error@Rescue.Engine.Engine : undefined program mode", false);
+            TcpListener taken = new TcpListener(IPAddress.Any, 9798);
+            try
+            {
+                taken.Start();
+            }
+            catch (SocketException)
+            {
+                // An earlier test's host holds the port already.
+            }
+            ErrorBoxEndsTheProgram("", "Error@Rescue.Network.CustomServer : Hosting this session has failed.", true);
+            taken.Stop();
+        }
+
+        static void ErrorBoxEndsTheProgram(string mode, string error, bool host)
+        {
+            ProcessStartInfo start = new ProcessStartInfo("mono", "Rescue.exe " + mode) { WorkingDirectory = Sim.Bin, UseShellExecute = false, RedirectStandardOutput = true };
             using (Process program = Process.Start(start))
             {
                 StringBuilder output = new StringBuilder();
                 program.OutputDataReceived += (s, a) => { lock (output) output.AppendLine(a.Data); };
                 program.BeginOutputReadLine();
-                Assert.True(Sim.Until(() => { lock (output) return output.ToString().Contains("Error@Rescue.Engine.Engine : undefined program mode"); }, 30));
+                if (host)
+                {
+                    Assert.True(Sim.Until(() => { lock (output) return output.ToString().Contains("usa_01.wav"); }, 30));
+                    Process.Start("xdotool", "search --sync --name \"Start Interface\" mousemove --window %1 60 95 click 1").WaitForExit();
+                }
+                Assert.True(Sim.Until(() => { lock (output) return output.ToString().Contains(error); }, 30));
                 Thread.Sleep(1000);
                 Assert.False(program.HasExited);
                 Process.Start("xdotool", "mousemove 320 240 key Return").WaitForExit();

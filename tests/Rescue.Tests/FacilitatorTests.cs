@@ -97,6 +97,8 @@ namespace Rescue.Tests
             Assert.Same(s.Panel.bt_freemode, s.Panel.selectedview);
             Sim.Click(s.E, s.Panel.bt_walkthrough);
             Assert.Same(s.Panel.bt_walkthrough, s.Panel.selectedview);
+            Sim.Click(s.E, s.Panel.bt_walkthrough);
+            Assert.Single(Sim.Get<List<ISceneNodeAnimator>>(s.Game.cam, "animators"));
 
             ISceneNode roof = s.Game.GetChildNodeByID(MapIDs.CatiID), upper = s.Game.GetChildNodeByID(MapIDs.UstKatID), door = s.Game.GetChildNodeByID(2101);
             Sim.Key(s.E, KeyCode.Key2);

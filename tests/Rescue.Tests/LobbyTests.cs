@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using Irrlicht;
 using Irrlicht.Core;
 using Irrlicht.GUI;
+using Microsoft.DirectX.DirectPlay;
 using Rescue.Engine;
 using Rescue.Graphics;
 using Rescue.Network;
@@ -132,6 +134,18 @@ namespace Rescue.Tests
             Assert.Equal(new[] { "Alice", "Bob", "Carol" }, Lobby.Rows(host).Select(r => r.username).OrderBy(n => n));
             Assert.Equal(" 3 trainees connected", Sim.Get<IGUIElement>(Lobby.PreSim(host), "st_connectionStatus").Text);
             Assert.Equal(ID(alice), Lobby.Rows(alice).First(r => r.username == "Alice").userID);
+
+            // The host reads a role change through, drops a message that it cannot read, and goes on.
+            Client connection = Sim.Get<Client>(Sim.Get(alice, "clientNetwork"), "connection");
+            int from = Sim.Output.Length;
+            foreach (string type in new[] { "ChangeRoleOfPlayer</messagetype><ID>" + ID(alice) + "</ID><Role>Policeman</Role>", "Hello</messagetype>" })
+            {
+                NetworkPacket packet = new NetworkPacket();
+                packet.Write("<?xml version=\"1.0\" encoding=\"utf-8\"?><message><messagetype>" + type + "</message>");
+                connection.Send(packet, 0, SendFlags.Guaranteed);
+            }
+            Assert.True(lobby.Until(() => Sim.Output.Substring(from).Contains("unreadable message")));
+            Assert.Single(Regex.Matches(Sim.Output.Substring(from), "unreadable message"));
         }
 
         [Fact]
@@ -161,9 +175,9 @@ namespace Rescue.Tests
                 Assert.False(start.Enabled);
                 IGUIElement ready = Lobby.Rows(t).First(r => r.userID == ID(t)).b_ready;
                 Sim.Click(t, ready);
-                // A double click sends "ready" twice before the echo comes back.
+                // Alice sends "ready" twice, as a double click does before the echo comes back.
                 if (t == alice)
-                    Sim.Click(t, ready);
+                    t.ChangePlayerReadyState(true);
                 Assert.True(lobby.Until(() => Lobby.Rows(host).First(r => r.userID == ID(t)).isready));
                 lobby.Until(() => false, 0.5);
             }

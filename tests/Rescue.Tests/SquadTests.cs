@@ -1,4 +1,7 @@
+using System.Collections.Generic;
+using Rescue.AI;
 using Rescue.Engine;
+using Rescue.Engine.Map;
 using Rescue.Engine.Characters;
 using Rescue.Engine.Characters.Squads;
 using Xunit;
@@ -15,6 +18,32 @@ namespace Rescue.Tests
         internal static AbstractSquad Squad(Engine.Engine e, string field)
         {
             return Sim.Get<PlayingCharacter>(e, field).Character.Squad;
+        }
+
+        /// <summary>
+        /// A new order starts at the waypoint that the squad snaps to, whatever the last order left.
+        /// </summary>
+        [Fact]
+        public void PathFinderStartsEachOrderFromTheNodeItSnapsTo()
+        {
+            WayPoint a = new WayPoint(1, new Vector(0, 0, 0)), b = new WayPoint(2, new Vector(10, 0, 0)), c = new WayPoint(3, new Vector(20, 0, 0)), d = new WayPoint(4, new Vector(0, 0, 10));
+            a.NeighboursIDs.AddRange(new[] { 2, 4 });
+            b.NeighboursIDs.AddRange(new[] { 1, 3 });
+            c.NeighboursIDs.Add(2);
+            d.NeighboursIDs.Add(1);
+            List<WayPoint> wps = new List<WayPoint> { a, b, c, d };
+            WayPoint.ConstructGraph(wps);
+            PathFinder finder = new PathFinder(a);
+            Vector rotation;
+
+            finder.GoTo(c, a.Point, wps);
+            Vector partWay = finder.Tick(4, out rotation);
+            finder.GoTo(d, partWay, wps);
+            Assert.True(finder.Tick(1, out rotation).Distance(a.Point + new Vector(0, 0, 1)) < 1e-9);
+
+            finder.GoTo(a, a.Point + new Vector(0, 0, 1), wps);
+            Assert.True(finder.Tick(1, out rotation).Distance(a.Point) < 1e-9);
+            Assert.True(finder.HasReachedDestination);
         }
 
         [Fact]

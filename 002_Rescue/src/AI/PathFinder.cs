@@ -112,9 +112,9 @@ namespace Rescue.AI
 
                     double distance = dirVector.Magnitude;
                     // Movement is turned into a fraction of the edge length. For example, moving 2
-                    // units on a 10-unit edge adds 0.2. A zero-length edge gives an infinite
-                    // ratio, which shifts at once.
-                    double automaticMove = movement / distance;
+                    // units on a 10-unit edge adds 0.2. A zero-length edge shifts at once, even
+                    // with no movement.
+                    double automaticMove = distance == 0 ? 1 : movement / distance;
                     positionRatio = positionRatio + automaticMove;
                     // Any overshoot past 1 is dropped rather than carried into the next edge.
                     if (positionRatio >= 1)
@@ -231,6 +231,10 @@ namespace Rescue.AI
             HasReachedDestination = false;
             HasLastOrderCanceled = false;
             DestinationPoint = destination;
+            // The unit starts from the start of its first edge, and stays on the start node until
+            // a path with another node is found.
+            positionRatio = 0;
+            nextNode = CurrentNode;
 
             todo.Add(CurrentNode);
             // This single seed entry keeps the count odd. The backtrack loop stops when that one
@@ -283,8 +287,8 @@ namespace Rescue.AI
                         }
                     }
 
-                    // If the start is the destination, mypath holds one node and nextNode keeps
-                    // its earlier value.
+                    // If the start is the destination, mypath holds one node and nextNode stays
+                    // on the start node, so the unit arrives where it is.
                     if (mypath.Count >=2)
                         nextNode = mypath[1];
                     break;
@@ -315,7 +319,7 @@ namespace Rescue.AI
                 this.LogWarning("no way found");
             }
             // Runs even when no path was found. mypath is then empty and HasReachedDestination
-            // stays false.
+            // stays false until Tick lands on the start node.
             mypath = ClearUnavailableNodes(mypath);
 
 

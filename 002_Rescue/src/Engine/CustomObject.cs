@@ -205,7 +205,6 @@ namespace Rescue.Engine
                 case ObjectStates.State6:
                 case ObjectStates.State7:
                 case ObjectStates.State8:
-                case ObjectStates.State9:
                     return true;
                 default:
                     return false;

@@ -972,6 +972,7 @@ namespace Rescue.Engine
                 {
                     civilian.HasRescued = true;
                     graphicsManager.CheatRescue(civilian.ID);
+                    return true;
                 }
             }
             return false;

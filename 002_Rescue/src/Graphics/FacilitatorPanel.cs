@@ -514,11 +514,11 @@ namespace Rescue.Graphics
         {
             this.map.updatemap(objectslist, this.selectedobje, this.selectedsquad);
 
-            // updateBombs reads allobjects, which is only reassigned on the next line. The bomb
-            // list therefore shows the previous frame's objects with the current bomb times.
-            updateBombs();
-
+            // updateBombs reads allobjects, so it is reassigned first and the bomb list shows this
+            // frame's objects.
             this.allobjects = objectslist;
+
+            updateBombs();
 
             // The lists are rebuilt only when the object count changes. A change that keeps the
             // count the same, such as a name change or one object swapped for another, leaves the

@@ -139,8 +139,8 @@ namespace Rescue.Graphics
 
             if (playerType == UserTypes.Facilitator)
             {
-                st_mousePickCoord = gui.AddStaticText("none", new Rect(m.WResized(10), m.HResized(70), m.WResized(380), m.WResized(100)), false);
-                st_camCoord = gui.AddStaticText(cam.Position.ToStr(), new Rect(m.WResized(10), m.HResized(20), m.WResized(380), m.WResized(50)), false);
+                st_mousePickCoord = gui.AddStaticText("none", new Rect(m.WResized(10), m.HResized(70), m.WResized(380), m.HResized(100)), false);
+                st_camCoord = gui.AddStaticText(cam.Position.ToStr(), new Rect(m.WResized(10), m.HResized(20), m.WResized(380), m.HResized(50)), false);
                 bill = scene.AddBillboardSceneNode(null, new Dimension2Df(20, 20), new Vector3D(), 70);
                 bill.SetMaterialType(MaterialType.TransparentAddColor);
                 bill.SetMaterialTexture(0, video.GetTexture(path + "media\\pictures\\particle.bmp"));
@@ -291,8 +291,8 @@ namespace Rescue.Graphics
                 };
             // The second light walks the same four corners in reverse order so the lights cross
             // rather than overlap.
-            points2[2] = points[0];
-            points2[3] = points[1];
+            points2[2] = points[1];
+            points2[3] = points[0];
             points2[1] = points[2];
             points2[0] = points[3];
             ISceneNodeAnimator anim2 = scene.CreateFollowSplineAnimator(0, points2, 0.3f, 0.5f);
@@ -938,7 +938,7 @@ namespace Rescue.Graphics
                         }
                     }
                 }
-                if (e.Key == KeyCode.KeyT)
+                if (e.Key == KeyCode.KeyT && e.KeyPressedDown)
                 {
                     // The mark is placed 75 units below the camera, roughly at floor level under
                     // the eye point.
@@ -1080,6 +1080,9 @@ namespace Rescue.Graphics
                         AddLog("id ==== " + objectIDUnderMouse);
                         if (node != null)
                             AddLog("name: "+node.Name);
+                        // A highlight still running on the previous node ends now.
+                        if (selectionAnimationTime > 0 && GetChildNodeByID(selectedNodeID) != null)
+                            GetChildNodeByID(selectedNodeID).SetMaterialFlag(MaterialFlag.Wireframe, false);
                         selectedNodeID = objectIDUnderMouse;
                         SetSelector(node);
 
@@ -1145,8 +1148,9 @@ namespace Rescue.Graphics
                         else if (e.GUIEventCaller.ID == rightpanel.bt_walkthrough.ID)// walkthrough mode
                         {
                             ViewMode = FViewMode.Walkthrough;
-                            // Walkthrough adds a new collision animator without removing existing
-                            // ones.
+                            // Walkthrough replaces the camera's animators with one collision
+                            // animator, however often it is picked.
+                            cam.RemoveAnimators();
                             AddCollisions();
                             rightpanel.selectedview = rightpanel.bt_walkthrough;
                         }

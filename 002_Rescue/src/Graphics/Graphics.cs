@@ -133,9 +133,9 @@ namespace Rescue.Graphics
                 if (ps != null)
                 {
                     // The old node is removed before rebuilding so that only one particle system
-                    // exists per fire. After an invalid level, ps still refers to this removed
-                    // node.
+                    // exists per fire. After an invalid level, ps stays null.
                     ps.Remove();
+                    ps = null;
                 }
 
 				// Side length of the square emitter box in world units for area levels 1, 2 and 3.
@@ -234,11 +234,11 @@ namespace Rescue.Graphics
 
 			public void Extinguish()
 			{
+				active = false;
 				if (ps == null) return;
 				// The node is moved far out of view instead of being removed, so ps stays non-null
 				// after this.
 				ps.Position = new Irrlicht.Core.Vector3D(-12345,-12345,-12345);
-				active = false;
 			}
 
 			internal void IncreaseDensity()

@@ -127,9 +127,9 @@ namespace Rescue.Graphics
             // gets the squad marker.
             CustomObject tempsquad = null;
             floor = video.GetTexture(currentfloor);
-            // The whole 300x200 source area of the floor texture is drawn at the panel origin,
-            // with a white colour and no alpha.
-            video.Draw2DImage(floor, new Position2D(manager.WResized(920), manager.HResized(80)), new Rect(manager.WResized(0), manager.HResized(0), manager.WResized(300), manager.HResized(200)), new Color(255, 255, 255, 255), false);
+            // The whole 300x200 source area of the floor texture, in the texture's own pixels, is
+            // drawn at the panel origin, with a white colour and no alpha.
+            video.Draw2DImage(floor, new Position2D(manager.WResized(920), manager.HResized(80)), new Rect(0, 0, 300, 200), new Color(255, 255, 255, 255), false);
             for (int i = 0; i < mapobjects.Count;i++ )
             {
                 if (mapobjects[i].ObjectType == squad)

@@ -114,6 +114,7 @@ namespace Rescue.Graphics
                     objects[a].Remove();
                 }
             }
+            objects.Clear();
         }
     }
 }

@@ -119,7 +119,7 @@ namespace Rescue.Graphics
             objects.Add(bt_exitSimulation); objects.Add(bt_startSimulation); objects.Add(im_logo); objects.Add(scenario); objects.Add(t_isready);
             // The connection status and IP texts are not in this list; ClearScene removes them on
             // their own.
-            objects.Add(t_squadtype); objects.Add(t_username); objects.Add(clients_body);
+            objects.Add(t_squadtype); objects.Add(t_username); objects.Add(clients_body); objects.Add(roleslist);
 
             // AddLog has no body, so log calls have no effect.
             AddLog("Initialized");                  //Write event to logger.
@@ -131,7 +131,7 @@ namespace Rescue.Graphics
         private void SetSkinColors()
         {
             // Sets the colour of editable text in the GUI skin.
-            gui.Skin.SetColor(SkinColor.EditableTextColor, new Color(2550, 255, 255, 255));
+            gui.Skin.SetColor(SkinColor.EditableTextColor, new Color(255, 255, 255, 255));
             Color col = new Color();
             col = gui.Skin.GetColor(SkinColor.ButtonTextColor);
             // Full alpha keeps button text opaque; the same colour is reused for highlighted text.

@@ -67,13 +67,14 @@ namespace Rescue.Graphics
             c.Position = new Vector3D(20, 0, -50);
             c.InputReceiverEnabled = false;
             IGUIFont f = null;
-            // Only 800 and 1280 widths load a font. Any other width sets a null font, so the skin
+            // Only 800 and 1280 widths load a font. Any other width loads none, so the skin
             // keeps its default.
             if (Options.ScreenWidth == 800)
                 f = gui.GetFont("..\\..\\media\\fonts\\verdana_10_alpha\\verdana_10_alpha.xml");
             else if (Options.ScreenWidth == 1280)
                 f = gui.GetFont("..\\..\\media\\fonts\\verdana_12_alpha\\verdana_12_alpha.xml");
-            gui.Skin.Font = f;
+            if (f != null)
+                gui.Skin.Font = f;
             //Load buttons
             AddMainButtons();
             run = true;

@@ -37,7 +37,7 @@ namespace Rescue.Network
             } 
             catch (System.Exception) 
             {
-                AddText("Hosting this session has failed.");
+                this.LogError("Hosting this session has failed.");
             }
             Address[] hostsAddresses = connection.GetLocalHostAddresses(LocalAddressFlags.None);
             hostsIP = hostsAddresses[0].GetComponentString("hostname");            
@@ -118,144 +118,153 @@ namespace Rescue.Network
 
         public void OnDataReceive(object sender, ReceiveEventArgs e)
         {
-            string mess = e.Message.ReceiveData.ReadString();
-            MemoryStream sendingStream = new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(mess));
-            NetworkPacket dataPacket = new NetworkPacket();
-            string parsedMess = string.Empty;
-
-            sendingStream.Seek(0, SeekOrigin.Begin);
-            XmlReader reader = XmlReader.Create(sendingStream);
-            reader.Read();
-            reader.ReadStartElement("message");
-            reader.ReadStartElement("messagetype");
-            parsedMess = reader.ReadString();
-            reader.ReadEndElement();
-
-            switch ((NetworkMessages)System.Enum.Parse(typeof(NetworkMessages), parsedMess))
+            try
             {
-                case NetworkMessages.DisconnectFromServer:
-                    dataPacket = new NetworkPacket();
-                    dataPacket.Write(mess);
-                    connection.SendTo(0, dataPacket, 0, SendFlags.Guaranteed | SendFlags.NoLoopback);
-                    RemoveClient(e.Message.SenderID);
-                    break;
+                string mess = e.Message.ReceiveData.ReadString();
+                MemoryStream sendingStream = new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(mess));
+                NetworkPacket dataPacket = new NetworkPacket();
+                string parsedMess = string.Empty;
 
-                case NetworkMessages.Pause:
-                    break;
+                sendingStream.Seek(0, SeekOrigin.Begin);
+                XmlReader reader = XmlReader.Create(sendingStream);
+                reader.Read();
+                reader.ReadStartElement("message");
+                reader.ReadStartElement("messagetype");
+                parsedMess = reader.ReadString();
+                reader.ReadEndElement();
 
-                case NetworkMessages.Resume:
-                    break;
+                switch ((NetworkMessages)System.Enum.Parse(typeof(NetworkMessages), parsedMess))
+                {
+                    case NetworkMessages.DisconnectFromServer:
+                        dataPacket = new NetworkPacket();
+                        dataPacket.Write(mess);
+                        connection.SendTo(0, dataPacket, 0, SendFlags.Guaranteed | SendFlags.NoLoopback);
+                        RemoveClient(e.Message.SenderID);
+                        break;
 
-                case NetworkMessages.Ready:
-                    dataPacket = new NetworkPacket();
-                    dataPacket.Write(mess);
-                    connection.SendTo(0, dataPacket, 0, SendFlags.Guaranteed | SendFlags.NoLoopback); 
+                    case NetworkMessages.Pause:
+                        break;
+
+                    case NetworkMessages.Resume:
+                        break;
+
+                    case NetworkMessages.Ready:
+                        dataPacket = new NetworkPacket();
+                        dataPacket.Write(mess);
+                        connection.SendTo(0, dataPacket, 0, SendFlags.Guaranteed | SendFlags.NoLoopback); 
                
-                    reader.ReadStartElement("playerID");
-                    reader.ReadString();
-                    reader.ReadEndElement();
-                    reader.ReadStartElement("IsReady");
-                    string isReady = reader.ReadString();
-                    if(isReady.Equals("True"))
-                        engine.PlayerReadyStateChanged(e.Message.SenderID,true);
-                    else
-                        engine.PlayerReadyStateChanged(e.Message.SenderID,false);
+                        reader.ReadStartElement("playerID");
+                        reader.ReadString();
+                        reader.ReadEndElement();
+                        reader.ReadStartElement("IsReady");
+                        string isReady = reader.ReadString();
+                        if(isReady.Equals("True"))
+                            engine.PlayerReadyStateChanged(e.Message.SenderID,true);
+                        else
+                            engine.PlayerReadyStateChanged(e.Message.SenderID,false);
 
-                    reader.ReadEndElement();
-                    break;
+                        reader.ReadEndElement();
+                        break;
 
-                case NetworkMessages.ChangePosition:
-                    dataPacket = new NetworkPacket();
-                    dataPacket.Write(mess);
-                    connection.SendTo(0, dataPacket, 0, SendFlags.Guaranteed | SendFlags.NoLoopback);
+                    case NetworkMessages.ChangePosition:
+                        dataPacket = new NetworkPacket();
+                        dataPacket.Write(mess);
+                        connection.SendTo(0, dataPacket, 0, SendFlags.Guaranteed | SendFlags.NoLoopback);
                     
-                    Vector position = new Vector();
-                    Vector direction = new Vector();
+                        Vector position = new Vector();
+                        Vector direction = new Vector();
 
-                    reader.ReadStartElement("playerID");
-                    int ID = reader.ReadString().ToInt();
-                    reader.ReadEndElement();
-                    reader.ReadStartElement("Position");
-                    reader.ReadStartElement("X");
-                    position.X = reader.ReadString().ToDouble();
-                    reader.ReadEndElement();
-                    reader.ReadStartElement("Y");
-                    position.Y = reader.ReadString().ToDouble();
-                    reader.ReadEndElement();
-                    reader.ReadStartElement("Z");
-                    position.Z = reader.ReadString().ToDouble();
-                    reader.ReadEndElement();
-                    reader.ReadEndElement();
-                    reader.ReadStartElement("Direction");
-                    reader.ReadStartElement("X");
-                    direction.X = reader.ReadString().ToDouble();
-                    reader.ReadEndElement();
-                    reader.ReadStartElement("Y");
-                    direction.Y = reader.ReadString().ToDouble();
-                    reader.ReadEndElement();
-                    reader.ReadStartElement("Z");
-                    direction.Z = reader.ReadString().ToDouble();
-                    reader.ReadEndElement();
-                    reader.ReadEndElement();
+                        reader.ReadStartElement("playerID");
+                        int ID = reader.ReadString().ToInt();
+                        reader.ReadEndElement();
+                        reader.ReadStartElement("Position");
+                        reader.ReadStartElement("X");
+                        position.X = reader.ReadString().ToDouble();
+                        reader.ReadEndElement();
+                        reader.ReadStartElement("Y");
+                        position.Y = reader.ReadString().ToDouble();
+                        reader.ReadEndElement();
+                        reader.ReadStartElement("Z");
+                        position.Z = reader.ReadString().ToDouble();
+                        reader.ReadEndElement();
+                        reader.ReadEndElement();
+                        reader.ReadStartElement("Direction");
+                        reader.ReadStartElement("X");
+                        direction.X = reader.ReadString().ToDouble();
+                        reader.ReadEndElement();
+                        reader.ReadStartElement("Y");
+                        direction.Y = reader.ReadString().ToDouble();
+                        reader.ReadEndElement();
+                        reader.ReadStartElement("Z");
+                        direction.Z = reader.ReadString().ToDouble();
+                        reader.ReadEndElement();
+                        reader.ReadEndElement();
 
-                    engine.ObjectPositionAndRotationChanged(ID,position,direction);
-                    break;
+                        engine.ObjectPositionAndRotationChanged(ID,position,direction);
+                        break;
 
-                case NetworkMessages.ChangeRoleOfPlayer:
+                    case NetworkMessages.ChangeRoleOfPlayer:
                     
-                    reader.ReadStartElement("ID");
-                    int id = reader.ReadString().ToInt();
-                    reader.ReadEndElement();
-                    reader.ReadStartElement("Role");
-                    reader.ReadEndElement();
+                        reader.ReadStartElement("ID");
+                        int id = reader.ReadString().ToInt();
+                        reader.ReadEndElement();
+                        reader.ReadStartElement("Role");
+                        reader.ReadString();
+                        reader.ReadEndElement();
 
-                    break;
+                        break;
 
-                case NetworkMessages.ChangeObjectState:
-                    dataPacket = new NetworkPacket();
-                    dataPacket.Write(mess);
-                    connection.SendTo(0, dataPacket, 0, SendFlags.Guaranteed | SendFlags.NoLoopback);
+                    case NetworkMessages.ChangeObjectState:
+                        dataPacket = new NetworkPacket();
+                        dataPacket.Write(mess);
+                        connection.SendTo(0, dataPacket, 0, SendFlags.Guaranteed | SendFlags.NoLoopback);
                     
-                    reader.ReadStartElement("objectID");
-                    int objectID = reader.ReadString().ToInt();
-                    reader.ReadEndElement();
-                    reader.ReadStartElement("newstate");
-                    ObjectStates state = (ObjectStates)reader.ReadString().ToInt();
-                    reader.ReadEndElement();
+                        reader.ReadStartElement("objectID");
+                        int objectID = reader.ReadString().ToInt();
+                        reader.ReadEndElement();
+                        reader.ReadStartElement("newstate");
+                        ObjectStates state = (ObjectStates)reader.ReadString().ToInt();
+                        reader.ReadEndElement();
 
-                    engine.ObjectStateChanged2(objectID, state);
+                        engine.ObjectStateChanged2(objectID, state);
 
-                    break;
+                        break;
 
-                case NetworkMessages.SquadOrder2:
-                    reader.ReadStartElement("userType");
-                    UserTypes userType = (UserTypes)reader.ReadString().ToInt();
-                    reader.ReadEndElement();
-                    reader.ReadStartElement("order");
-                    AbstractSquad.SquadOrders order = (AbstractSquad.SquadOrders)reader.ReadString().ToInt();
-                    reader.ReadEndElement();
-                    reader.ReadStartElement("objeID");
-                    objectID = int.Parse(reader.ReadString());
-                    reader.ReadEndElement();
-                    engine.SquadOrderedTo2(userType, objectID, order);
-                    break;
+                    case NetworkMessages.SquadOrder2:
+                        reader.ReadStartElement("userType");
+                        UserTypes userType = (UserTypes)reader.ReadString().ToInt();
+                        reader.ReadEndElement();
+                        reader.ReadStartElement("order");
+                        AbstractSquad.SquadOrders order = (AbstractSquad.SquadOrders)reader.ReadString().ToInt();
+                        reader.ReadEndElement();
+                        reader.ReadStartElement("objeID");
+                        objectID = int.Parse(reader.ReadString());
+                        reader.ReadEndElement();
+                        engine.SquadOrderedTo2(userType, objectID, order);
+                        break;
 
-                case NetworkMessages.ChangePosition2:
-                    break;
+                    case NetworkMessages.ChangePosition2:
+                        break;
     
 
-                case NetworkMessages.ChangeState:
-                    break;
+                    case NetworkMessages.ChangeState:
+                        break;
 
-                case NetworkMessages.GiveOrder:
-                    break;
+                    case NetworkMessages.GiveOrder:
+                        break;
 
-                case NetworkMessages.AddFire:
-                    break;
+                    case NetworkMessages.AddFire:
+                        break;
 
-                case NetworkMessages.SquadOrder:
-                    break;
+                    case NetworkMessages.SquadOrder:
+                        break;
 
+                }
+            }
+            catch (System.Exception exception)
+            {
+                // A message that this host cannot read is dropped, and the session goes on.
+                this.LogWarning("unreadable message: " + exception.Message);
             }
         }
 
@@ -341,7 +350,7 @@ namespace Rescue.Network
             using (XmlWriter writer = XmlWriter.Create(sendingStream, xmlsettings))
             {
                 writer.WriteStartElement("message");
-                writer.WriteElementString("messagetype", "StartSimulation");
+                writer.WriteElementString("messagetype", "EndOfSimulation");
                 writer.WriteEndElement();
                 writer.Flush();
                 // Move the StreamReader to the beginningd

@@ -96,9 +96,11 @@ namespace Rescue.Voice
                         break;
                     }
             }
-            // Volume is set on the handle Play3D returns; the loop keeps running until the engine
-            // stops it.
-            engine.Play3D(res,0,0,0,true).Volume = vol;
+            // Volume is set on the handle Play3D returns, which is null for a sound it cannot
+            // play; the loop keeps running until the engine stops it.
+            ISound sound = engine.Play3D(res,0,0,0,true);
+            if (sound != null)
+                sound.Volume = vol;
         }
         public void play(string str, Vector pos)
         {

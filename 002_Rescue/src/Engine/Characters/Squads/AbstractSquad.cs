@@ -184,7 +184,7 @@ namespace Rescue.Engine.Characters.Squads
             }
             else
             {
-                if (pathFinder.HasAnyNodeBeenClearedDueToBlocks)
+                if (pathFinder.HasAnyNodeBeenClearedDueToBlocks || IsBlocked)
                     SquadState = SquadStates.Blocked;
                 else
                     SquadState = SquadStates.Idle;
