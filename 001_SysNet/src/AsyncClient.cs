@@ -101,7 +101,8 @@ namespace Sys.Net
         private void Recieve(Socket client)
         {
             // The field, which the SocketManager property hands out; it stays null if the
-            // SocketManager constructor throws, which makes the SocketException handler dereference null.
+            // SocketManager constructor throws, which makes the SocketException handler
+            // dereference null.
             socketManager = null;
             try
             {
