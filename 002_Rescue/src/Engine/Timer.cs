@@ -158,7 +158,7 @@ namespace Rescue.Engine
 
                 // Seconds since baseTime. For example, 3,000,000 ticks at 1,000,000 ticks per
                 // second gives 3.0.
-                double appTime = (double)(time - baseTime) / (double)ticksPerSecond;
+                double appTime = (time - baseTime) / (double)ticksPerSecond;
                 return appTime;
             }
 
@@ -175,7 +175,7 @@ namespace Rescue.Engine
 
                 // Each call consumes the interval, so two callers would split the elapsed time
                 // between them.
-                double elapsedTime = (double)(time - lastElapsedTime) / (double)ticksPerSecond;
+                double elapsedTime = (time - lastElapsedTime) / (double)ticksPerSecond;
                 lastElapsedTime = time;
                 return (float)elapsedTime;
             }

@@ -117,7 +117,7 @@ namespace Rescue.Graphics
             ambulance = new CustomObject("amb", CustomObject.ObjectTypes.Vehicle, new Vector(), new Vector(), new Vector(), true, true);
 
             cam = device.SceneManager.AddCameraSceneNodeFPS(null, Options.CameraRotateSpeed,Options.CameraMoveSpeed, -100);
-            cam.AspectRatio = (float)(Options.ScreenWidth / Options.ScreenHeight);
+            cam.AspectRatio = Options.ScreenWidth / Options.ScreenHeight;
             cam.AutomaticCulling = true;
             cam.NearValue = 0.001f;
             cam.Position = Engine.Options.StartPosition;

@@ -127,12 +127,12 @@ namespace Rescue.Graphics
         /// </summary>
         internal int HResized(int p)
         {
-            return (int)(((float)p) * heightRatio);
+            return (int)(p * heightRatio);
         }
 
         internal int WResized(int p)
         {
-            return (int)(((float)p) * widthRatio);
+            return (int)(p * widthRatio);
         }
         #endregion
 
@@ -523,7 +523,7 @@ namespace Rescue.Graphics
 
         public void AddFire(int id, Vector center, int areaLevel, int densityLevel, int rotation)
         {
-            game.AddFire(id, VectorToVector3D(center), areaLevel , densityLevel, (float)rotation);
+            game.AddFire(id, VectorToVector3D(center), areaLevel , densityLevel, rotation);
         }
 
         /// <summary>

@@ -96,7 +96,7 @@ namespace Rescue.Network
                 hostAddress.AddComponent(Address.KeyHostname, hostIP);
                 // The server must listen on this fixed port. The host name comes from the value
                 // given to TryToConnect.
-                hostAddress.AddComponent(Address.KeyPort, (int)9798);
+                hostAddress.AddComponent(Address.KeyPort, SharedCode.DataPort);
 
 
                 PlayerInformation playerInformation = new PlayerInformation();

@@ -26,7 +26,7 @@ namespace Rescue.Network
             connection.PlayerDestroyed += new PlayerDestroyedEventHandler(OnPlayerDestroyed);
             Address address = new Address();
             address.ServiceProvider = Address.ServiceProviderTcpIp;
-            address.AddComponent(Address.KeyPort, 9798);
+            address.AddComponent(Address.KeyPort, SharedCode.DataPort);
             ApplicationDescription ad = new ApplicationDescription();
             ad.SessionName = "Incredibles Session";
             ad.GuidApplication = SharedCode.ApplicationGuid;
