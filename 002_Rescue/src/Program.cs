@@ -33,7 +33,6 @@ namespace Rescue
 				AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(CurrentDomain_UnhandledException);
 
 				IntPtr X;
-				bool taskbar=false;
 			
 		
 				    
@@ -59,7 +58,7 @@ namespace Rescue
                 engine.Dispose();
 								
 		}
-				catch(Exception e)
+				catch(Exception)
 				{
 				}
 		}
@@ -83,7 +82,6 @@ namespace Rescue
 			
 			
 			IntPtr X;
-			bool taskbar=false;
 				
 				     
 			DumbForm = new System.Windows.Forms.Form();
@@ -120,7 +118,7 @@ namespace Rescue
 			{
 				System.Windows.Forms.Application.Exit();
 			}
-			catch(Exception pex)
+			catch(Exception)
 			{
 			}
 		}

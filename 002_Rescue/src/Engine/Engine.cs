@@ -1979,14 +1979,11 @@ namespace Rescue.Engine
         }
         private void ParseObjectsFromMap()
         {
-            CustomObject obje;
-
             #region add the three leaders (squads will me moved around as well)
             // The leaders must be created in a first pass. AddOfficer reads pc.Character.Squad,
             // which exists only after AddPlayer has bound a leader to the player.
-            foreach (CustomObject o in mapObjects)
+            foreach (CustomObject obje in mapObjects)
             {
-                obje = o;
                 switch (obje.ObjectType)
                 {
                     case CustomObject.ObjectTypes.PoliceLeader:
@@ -2001,9 +1998,8 @@ namespace Rescue.Engine
             #region add their squad members
             // This second pass attaches officers to the squads built in the first pass. An officer
             // whose type matches no player's user type is not created.
-            foreach (CustomObject o in mapObjects)
+            foreach (CustomObject obje in mapObjects)
             {
-                obje = o;
                 switch (obje.ObjectType)
                 {
                     case CustomObject.ObjectTypes.PoliceOfficer:
@@ -2018,9 +2014,8 @@ namespace Rescue.Engine
             #region add the other objects
             // The leaders and officers were already added in the two passes above, so here they
             // are skipped. This avoids a duplicate key in objects.
-            foreach (CustomObject o in mapObjects)
+            foreach (CustomObject obje in mapObjects)
             {
-                obje = o;
                 switch (obje.ObjectType)
                 {
                     #region bind leaders and their squads to PlayingCharacter's

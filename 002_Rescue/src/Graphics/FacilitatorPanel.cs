@@ -680,7 +680,6 @@ namespace Rescue.Graphics
 
         public AbstractSquad.SquadOrders returnOrderByIndex(int i)
         {
-            AbstractSquad.SquadOrders var = this.availableorders[i];
             return this.availableorders[i];
         }
 

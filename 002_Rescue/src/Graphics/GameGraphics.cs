@@ -375,7 +375,7 @@ namespace Rescue.Graphics
             ISceneNode root = scene.RootSceneNode;
 
             // add nodes to dictionary
-            for (int i = 0; i < root.Children.Count((node) => { return true; }); i++)
+            for (int i = 0; i < root.Children.Count(); i++)
             {
                 // A duplicate scene-node ID throws on Add and is swallowed, so only the first node
                 // with a given ID is reachable through GetChildNodeByID.
@@ -764,10 +764,6 @@ namespace Rescue.Graphics
             Line3D ray = new Line3D();
             ray.start = cam.Position;
             ray.end = ray.start + (cam.Target - ray.start).Normalize() * 1000.0f;
-            // tracks the current intersection point with the level or a mesh
-            Vector3D intersection;
-            // used to show with triangle has been hit
-            Triangle3D hitTriangle;
             ISceneNode selectedNode =
                 device.SceneManager.SceneCollisionManager.GetSceneNodeFromScreenCoordinatesBB(
                     device.CursorControl.Position);

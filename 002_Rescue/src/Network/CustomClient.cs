@@ -178,8 +178,6 @@ namespace Rescue.Network
 
             MemoryStream streamer = new MemoryStream(Encoding.UTF8.GetBytes(messageString));
 
-            NetworkPacket recData = new NetworkPacket();
-
             String typeOfMessage = String.Empty;
 
             streamer.Seek(0, SeekOrigin.Begin);
