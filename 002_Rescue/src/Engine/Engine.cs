@@ -771,7 +771,7 @@ namespace Rescue.Engine
         /// </summary>
         /// <param name="fire"></param>
         /// <returns>Returns true if the method was performed, false if not.</returns>
-        public bool ExtingishSlowly(Fire fire)
+        public bool ExtinguishSlowly(Fire fire)
         {
             if (IsHost)
             {
@@ -811,7 +811,7 @@ namespace Rescue.Engine
         /// </summary>
         /// <param name="fire"></param>
         /// <returns>Returns true if the method was performed, false if not.</returns>
-        public bool ExtingishFast(Fire fire)
+        public bool ExtinguishFast(Fire fire)
         {
             if (IsHost)
             {
@@ -1126,10 +1126,10 @@ namespace Rescue.Engine
                     RescueCivilian((Civilian)obje);
                     break;
                 case AbstractSquad.SquadOrders.ExtinguishFast:
-                    ExtingishFast((Fire)obje);
+                    ExtinguishFast((Fire)obje);
                     break;
                 case AbstractSquad.SquadOrders.ExtinguishSlowly:
-                    ExtingishSlowly((Fire)obje);
+                    ExtinguishSlowly((Fire)obje);
                     break;
             }
             // The return value does not report whether the action succeeded; only the refusal for
@@ -2236,7 +2236,7 @@ namespace Rescue.Engine
         // object triggered
         public void ExplodingBomb(Bomb bomb)
         {
-            graphicsManager.IncreaseExplosiono(bomb.ID);
+            graphicsManager.IncreaseExplosion(bomb.ID);
         }
         #endregion
         #endregion

@@ -250,12 +250,12 @@ namespace Rescue.Graphics
             return false;
         }
 
-        private void SetMapCollision(ISceneNode q3node, IAnimatedMesh q3levelmesh)
+        private void SetMapCollision(ISceneNode mapNode, IAnimatedMesh mapMesh)
         {
             // ------------------- harita
-            if (q3node != null)
+            if (mapNode != null)
             {
-                mapTriangles = scene.CreateTriangleSelector(q3levelmesh.GetMesh(0), q3node);
+                mapTriangles = scene.CreateTriangleSelector(mapMesh.GetMesh(0), mapNode);
                 worldTriangle.AddTriangleSelector(mapTriangles);
                 MapCollisionAnimator = scene.CreateCollisionResponseAnimator(worldTriangle, cam,
                           Options.EllipsoidRadius, Options.GravityPerSecond, Options.EllipsoidTranslation, Options.SlidingValue);
@@ -364,14 +364,14 @@ namespace Rescue.Graphics
             string modeldir = basePath + "media\\models\\";
             AddLog("Loading Map..");
             device.FileSystem.AddZipFileArchive(path);
-            IAnimatedMesh q3levelmesh = null;
+            IAnimatedMesh mapMesh = null;
             // The scene file creates every map node; the mesh variable stays null, so the octree
             // branch below is skipped and collision comes from the per-node selectors added in the
             // loop.
             scene.LoadScene(path+"mall.irr");
-		    ISceneNode q3node = null;
-		    if (q3levelmesh != null)
-                q3node = device.SceneManager.AddOctTreeSceneNode(q3levelmesh, null, 0);
+		    ISceneNode mapNode = null;
+		    if (mapMesh != null)
+                mapNode = device.SceneManager.AddOctTreeSceneNode(mapMesh, null, 0);
             ISceneNode root = scene.RootSceneNode;
 
             // add nodes to dictionary
@@ -386,19 +386,19 @@ namespace Rescue.Graphics
                 catch (Exception)
                 {
                 }
-                q3node = root.Children[i];
+                mapNode = root.Children[i];
 
                 // add objects
-                if (q3node.ID == 20000)
+                if (mapNode.ID == 20000)
                 {
-                    ambulance.Position = module.Vector3DToVector(q3node.Position);
-                    ambulance.Rotation = module.Vector3DToVector(q3node.Rotation);
-                    ambulance.Scale = module.Vector3DToVector(q3node.Scale);
+                    ambulance.Position = module.Vector3DToVector(mapNode.Position);
+                    ambulance.Rotation = module.Vector3DToVector(mapNode.Rotation);
+                    ambulance.Scale = module.Vector3DToVector(mapNode.Scale);
 
 
                     AddCollisionTriangle(scene.CreateOctTreeTriangleSelector(scene.GetMesh(path + "ambulance.3DS").GetMesh(0), root.Children[i], 10));
                 }
-                if (q3node.ID ==  MapIDs.ZeminID)
+                if (mapNode.ID ==  MapIDs.ZeminID)
                 {
                     AddCollisionTriangle(scene.CreateOctTreeTriangleSelector(scene.GetMesh(path + "zemin.3ds").GetMesh(0), root.Children[i], 10));
 
@@ -418,24 +418,24 @@ namespace Rescue.Graphics
                 }
 
 
-                if (q3node.ID <= MapIDs.NpcMaxID && q3node.ID >= MapIDs.NpcMinID)
+                if (mapNode.ID <= MapIDs.NpcMaxID && mapNode.ID >= MapIDs.NpcMinID)
                 {
-                    AddCollisionTriangle(scene.CreateOctTreeTriangleSelector(scene.GetMesh(modeldir + "npc.3ds").GetMesh(0), q3node, 10));
-                    Npcs.Add(new NPC(q3node.ID, q3node.Position, q3node.Rotation));
+                    AddCollisionTriangle(scene.CreateOctTreeTriangleSelector(scene.GetMesh(modeldir + "npc.3ds").GetMesh(0), mapNode, 10));
+                    Npcs.Add(new NPC(mapNode.ID, mapNode.Position, mapNode.Rotation));
                 }
 
                 if (root.Children[i].ID >= MapIDs.DoorMinID && root.Children[i].ID <= MapIDs.DoorMaxID)
                 {
                     doors.Add(new Door(this, scene, root.Children[i], root.Children[i].ID, root.Children[i].Position,
                         root.Children[i].Rotation, root.Children[i].Scale));
-                    AddCollisionTriangle(scene.CreateOctTreeTriangleSelector(doors[doors.Count - 1].GetMesh(0), q3node, 10));
+                    AddCollisionTriangle(scene.CreateOctTreeTriangleSelector(doors[doors.Count - 1].GetMesh(0), mapNode, 10));
                 }
-                if (q3node.ID >= MapIDs.DoorOpenerMinID && q3node.ID <= MapIDs.DoorOpenerMaxID)
+                if (mapNode.ID >= MapIDs.DoorOpenerMinID && mapNode.ID <= MapIDs.DoorOpenerMaxID)
                 {
                     // Door opener IDs sit 50 above their door IDs; an opener whose door was not
                     // loaded yet (or missing) makes GetDoorByID return null and this line throws,
                     // so doors must precede their openers in the scene.
-                    GetDoorByID(q3node.ID - 50).openPosition = q3node.Position;
+                    GetDoorByID(mapNode.ID - 50).openPosition = mapNode.Position;
                 }
 
                 if (root.Children[i].ID >= MapIDs.BombMinID && root.Children[i].ID <= MapIDs.BombMaxID)
@@ -443,96 +443,96 @@ namespace Rescue.Graphics
                     Bombs.Add(new Bomb(root.Children[i].Position, root.Children[i].Scale, root.Children[i].ID));
                 }
 
-                if (q3node.ID <= MapIDs.ExplosionMaxID && q3node.ID >= MapIDs.ExplosionMinID)
+                if (mapNode.ID <= MapIDs.ExplosionMaxID && mapNode.ID >= MapIDs.ExplosionMinID)
                 {
                     // Explosion nodes are keyed to their bomb by subtracting 51 from the node ID,
                     // for example explosion node 1251 belongs to bomb 1200.
-                    Explosions.Add(new Explosion(q3node.ID-51, q3node.Position, q3node.Scale));
+                    Explosions.Add(new Explosion(mapNode.ID-51, mapNode.Position, mapNode.Scale));
                 }
 
-                if (q3node.ID <= MapIDs.OfficerMaxID && q3node.ID >= MapIDs.OfficerMinID)
+                if (mapNode.ID <= MapIDs.OfficerMaxID && mapNode.ID >= MapIDs.OfficerMinID)
                 {
-                    officers.Add(new CustomObject(q3node.Name, CustomObject.ObjectTypes.Officer, module.Vector3DToVector(q3node.Position),
-                        module.Vector3DToVector(q3node.Rotation), module.Vector3DToVector(q3node.Scale), true,false));
-                    officers[officers.Count - 1].ID = q3node.ID;
+                    officers.Add(new CustomObject(mapNode.Name, CustomObject.ObjectTypes.Officer, module.Vector3DToVector(mapNode.Position),
+                        module.Vector3DToVector(mapNode.Rotation), module.Vector3DToVector(mapNode.Scale), true,false));
+                    officers[officers.Count - 1].ID = mapNode.ID;
 
                     // Officers are matched to their squad by name prefix; an officer whose squad
                     // has no player online is hidden both in the scene and in the object data.
-                    if ((q3node.Name.StartsWith("fire") && !firemanOnline) ||
-                        (q3node.Name.StartsWith("police") && !policeOnline) ||
-                        (q3node.Name.StartsWith("bomber") && !bomberOnline))
+                    if ((mapNode.Name.StartsWith("fire") && !firemanOnline) ||
+                        (mapNode.Name.StartsWith("police") && !policeOnline) ||
+                        (mapNode.Name.StartsWith("bomber") && !bomberOnline))
                     {
-                        q3node.Visible = false;
+                        mapNode.Visible = false;
                         officers[officers.Count - 1].IsVisible = false;
                     }
                 }
-                if (q3node.ID == MapIDs.PoliceLeaderID)
+                if (mapNode.ID == MapIDs.PoliceLeaderID)
                 {
-                    policeNode = new CustomObject(q3node.Name, CustomObject.ObjectTypes.Character, module.Vector3DToVector(q3node.Position),
-                        module.Vector3DToVector(q3node.Rotation), module.Vector3DToVector(q3node.Scale), true, false);
-                    policeNode.ID = q3node.ID;
+                    policeNode = new CustomObject(mapNode.Name, CustomObject.ObjectTypes.Character, module.Vector3DToVector(mapNode.Position),
+                        module.Vector3DToVector(mapNode.Rotation), module.Vector3DToVector(mapNode.Scale), true, false);
+                    policeNode.ID = mapNode.ID;
                     // A trainee's own leader is hidden locally because the trainee views the world
                     // from the camera, and leaders of absent squads are hidden for everyone.
                     if (!policeOnline || playerType == UserTypes.Policeman) // hide own players in client side
                     {
-                        q3node.Visible = false;
+                        mapNode.Visible = false;
                         policeNode.IsVisible = false;
                     }
                 }
-                if (q3node.ID == MapIDs.FiremanLeaderID)
+                if (mapNode.ID == MapIDs.FiremanLeaderID)
                 {
-                    firemanNode = new CustomObject(q3node.Name, CustomObject.ObjectTypes.Character, module.Vector3DToVector(q3node.Position),
-                        module.Vector3DToVector(q3node.Rotation), module.Vector3DToVector(q3node.Scale), true, false);
-                    firemanNode.ID = q3node.ID;
+                    firemanNode = new CustomObject(mapNode.Name, CustomObject.ObjectTypes.Character, module.Vector3DToVector(mapNode.Position),
+                        module.Vector3DToVector(mapNode.Rotation), module.Vector3DToVector(mapNode.Scale), true, false);
+                    firemanNode.ID = mapNode.ID;
                     if (!firemanOnline || playerType == UserTypes.Fireman)// hide own players in client side
                     {
-                        q3node.Visible = false;
+                        mapNode.Visible = false;
                         firemanNode.IsVisible = false;
                     }
                 }
-                if (q3node.ID == MapIDs.BombermanLeaderID)
+                if (mapNode.ID == MapIDs.BombermanLeaderID)
                 {
-                    bomberNode = new CustomObject(q3node.Name, CustomObject.ObjectTypes.Character, module.Vector3DToVector(q3node.Position),
-                        module.Vector3DToVector(q3node.Rotation), module.Vector3DToVector(q3node.Scale), true, false);
-                    bomberNode.ID = q3node.ID;
+                    bomberNode = new CustomObject(mapNode.Name, CustomObject.ObjectTypes.Character, module.Vector3DToVector(mapNode.Position),
+                        module.Vector3DToVector(mapNode.Rotation), module.Vector3DToVector(mapNode.Scale), true, false);
+                    bomberNode.ID = mapNode.ID;
                     if (!bomberOnline || playerType == UserTypes.Bomberman)// hide own players in client side
                     {
-                        q3node.Visible = false;
+                        mapNode.Visible = false;
                         bomberNode.IsVisible = false;
                     }
                 }
 
-                if (q3node.ID >= MapIDs.BoxMinID && q3node.ID <= MapIDs.BoxMaxID)// boxes
+                if (mapNode.ID >= MapIDs.BoxMinID && mapNode.ID <= MapIDs.BoxMaxID)// boxes
                 {
-                    if (q3node.Name == "box1")
+                    if (mapNode.Name == "box1")
                     {
-                        AddCollisionTriangle(scene.CreateOctTreeTriangleSelector(scene.GetMesh(path + "box1.3ds").GetMesh(0), q3node, 10));
+                        AddCollisionTriangle(scene.CreateOctTreeTriangleSelector(scene.GetMesh(path + "box1.3ds").GetMesh(0), mapNode, 10));
                     }
-                    else if (q3node.Name == "box2")
+                    else if (mapNode.Name == "box2")
                     {
-                        AddCollisionTriangle(scene.CreateOctTreeTriangleSelector(scene.GetMesh(path + "box2.3ds").GetMesh(0), q3node, 10));
+                        AddCollisionTriangle(scene.CreateOctTreeTriangleSelector(scene.GetMesh(path + "box2.3ds").GetMesh(0), mapNode, 10));
                     }
-                    else if (q3node.Name == "box3")
+                    else if (mapNode.Name == "box3")
                     {
-                        AddCollisionTriangle(scene.CreateOctTreeTriangleSelector(scene.GetMesh(path + "box3.3ds").GetMesh(0), q3node, 10));
+                        AddCollisionTriangle(scene.CreateOctTreeTriangleSelector(scene.GetMesh(path + "box3.3ds").GetMesh(0), mapNode, 10));
                     }
-                    else if (q3node.Name == "box4")
+                    else if (mapNode.Name == "box4")
                     {
-                        AddCollisionTriangle(scene.CreateOctTreeTriangleSelector(scene.GetMesh(path + "box4.3ds").GetMesh(0), q3node, 10));
+                        AddCollisionTriangle(scene.CreateOctTreeTriangleSelector(scene.GetMesh(path + "box4.3ds").GetMesh(0), mapNode, 10));
                     }
-                    else if (q3node.Name == "boxpile1")
+                    else if (mapNode.Name == "boxpile1")
                     {
-                        AddCollisionTriangle(scene.CreateOctTreeTriangleSelector(scene.GetMesh(path + "boxpile1.3ds").GetMesh(0), q3node, 10));
+                        AddCollisionTriangle(scene.CreateOctTreeTriangleSelector(scene.GetMesh(path + "boxpile1.3ds").GetMesh(0), mapNode, 10));
                     }
                 }
 
                 // add waypoints
-                if (root.Children[i].ID <= MapIDs.WaypointMaxID && root.Children[i].ID >= MapIDs.WaypoinMinID)
+                if (root.Children[i].ID <= MapIDs.WaypointMaxID && root.Children[i].ID >= MapIDs.WaypointMinID)
                 {
-                    q3node = root.Children[i];
-                    WayPoint wp = new WayPoint(q3node.ID, module.Vector3DToVector(q3node.Position));
+                    mapNode = root.Children[i];
+                    WayPoint wp = new WayPoint(mapNode.ID, module.Vector3DToVector(mapNode.Position));
 
-                    string name = q3node.Name;
+                    string name = mapNode.Name;
                     // Waypoint names are split on underscores; every four-character token is a
                     // neighbour waypoint ID, and any other token has its first character dropped
                     // and the rest parsed as the linked object ID, e.g. "w12_1040_1041" gives
@@ -552,7 +552,7 @@ namespace Rescue.Graphics
                             wp.ObjectID = int.Parse(k[j]);
                         }
                     }
-                    if (!Options.DrawWaypointNodes) q3node.Visible = false;
+                    if (!Options.DrawWaypointNodes) mapNode.Visible = false;
                     
                     Waypoints.Add(wp);
                 }
@@ -1418,23 +1418,23 @@ namespace Rescue.Graphics
             }
             for (int i = 0; i < officers.Count; i++)
             {
-                CustomObject.ObjectTypes typ3 = CustomObject.ObjectTypes.Undefined;
+                CustomObject.ObjectTypes officerType = CustomObject.ObjectTypes.Undefined;
                 if (officers[i].Name.StartsWith("police"))
                 {
-                    typ3 = CustomObject.ObjectTypes.PoliceOfficer;
+                    officerType = CustomObject.ObjectTypes.PoliceOfficer;
                     if (!policeOnline) continue;
                 }
                 else if (officers[i].Name.StartsWith("fire"))
                 {
                     if (!firemanOnline) continue;
-                    typ3 = CustomObject.ObjectTypes.FirefighterOfficer;
+                    officerType = CustomObject.ObjectTypes.FirefighterOfficer;
                 }
                 else if (officers[i].Name.StartsWith("bomber"))
                 {
                     if (!bomberOnline) continue;
-                    typ3 = CustomObject.ObjectTypes.BombermanOfficer;
+                    officerType = CustomObject.ObjectTypes.BombermanOfficer;
                 }
-                var p = new CustomObject(officers[i].Name, typ3, officers[i].Position, officers[i].Rotation, officers[i].Scale, true, false);
+                var p = new CustomObject(officers[i].Name, officerType, officers[i].Position, officers[i].Rotation, officers[i].Scale, true, false);
                 p.ID = officers[i].ID;
                 result.Add(p);              
             }

@@ -44,7 +44,7 @@ namespace Rescue.Graphics
 		public static int FireSquadID=655;
 		public static int BomberSquadID=656;
 
-        public static int WaypoinMinID = 1000;
+        public static int WaypointMinID = 1000;
         public static int WaypointMaxID = 1999;
 
 

@@ -433,7 +433,7 @@ namespace Rescue.Graphics
             if (game == null) return;
             game.ExplodeBomb(bombID);
         }
-        public void IncreaseExplosiono(int bombID)
+        public void IncreaseExplosion(int bombID)
         {
             if (game == null) return;
             game.IncreaseExplosion(bombID);

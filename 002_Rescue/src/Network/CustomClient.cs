@@ -288,10 +288,10 @@ namespace Rescue.Network
                         stream.ReadEndElement();
 
                         stream.ReadStartElement("IsReady");
-                        String InGame = stream.ReadString();
+                        String isReady = stream.ReadString();
                         // Compares with exact case against the text that Boolean.ToString produces
                         // on the sending side. Any other text counts as not ready.
-                        if (InGame.Equals("True"))
+                        if (isReady.Equals("True"))
                              engine.ClientReadyStateChanged(ID, true);
                         else
                              engine.ClientReadyStateChanged(ID, false);

@@ -88,8 +88,8 @@ namespace Rescue.Network
                 writer.Flush();
                 sendingStream.Seek(0,SeekOrigin.Begin);
                 StreamReader reader = new StreamReader(sendingStream);
-                string gg = reader.ReadToEnd();
-                dataPacket.Write(gg);
+                string message = reader.ReadToEnd();
+                dataPacket.Write(message);
                 connection.SendTo(0, dataPacket, 0, SendFlags.Guaranteed | SendFlags.NoLoopback);
                 this.LogSuccess("new client data sent");                
             }
@@ -480,8 +480,8 @@ namespace Rescue.Network
                 writer.Flush();
                 sendingStream.Seek(0, SeekOrigin.Begin);
                 StreamReader reader = new StreamReader(sendingStream);
-                string mm = reader.ReadToEnd();
-                dataPacket.Write(mm);
+                string message = reader.ReadToEnd();
+                dataPacket.Write(message);
                 connection.SendTo(0, dataPacket, 0, SendFlags.NoLoopback);
             }
         }
@@ -505,8 +505,8 @@ namespace Rescue.Network
                 writer.Flush();
                 sendingStream.Seek(0, SeekOrigin.Begin);
                 StreamReader reader = new StreamReader(sendingStream);
-                string mm = reader.ReadToEnd();
-                dataPacket.Write(mm);
+                string message = reader.ReadToEnd();
+                dataPacket.Write(message);
                 connection.SendTo(0, dataPacket, 0, SendFlags.Guaranteed | SendFlags.NoLoopback); //send to all
             }
         }
@@ -555,8 +555,8 @@ namespace Rescue.Network
                 writer.Flush();
                 sendingStream.Seek(0, SeekOrigin.Begin);
                 StreamReader reader = new StreamReader(sendingStream);
-                string mm = reader.ReadToEnd();
-                dataPacket.Write(mm);
+                string message = reader.ReadToEnd();
+                dataPacket.Write(message);
                 connection.SendTo(0, dataPacket, 0, SendFlags.Guaranteed | SendFlags.NoLoopback); //send to all
             }
         }
@@ -589,8 +589,8 @@ namespace Rescue.Network
                 writer.Flush();
                 sendingStream.Seek(0, SeekOrigin.Begin);
                 StreamReader reader = new StreamReader(sendingStream);
-                string mm = reader.ReadToEnd();
-                dataPacket.Write(mm);
+                string message = reader.ReadToEnd();
+                dataPacket.Write(message);
                 connection.SendTo(0, dataPacket, 0, SendFlags.Guaranteed | SendFlags.NoLoopback); //send to all
             }
         }
@@ -615,8 +615,8 @@ namespace Rescue.Network
                 writer.Flush();
                 sendingStream.Seek(0, SeekOrigin.Begin);
                 StreamReader reader = new StreamReader(sendingStream);
-                string mm = reader.ReadToEnd();
-                dataPacket.Write(mm);
+                string message = reader.ReadToEnd();
+                dataPacket.Write(message);
                 connection.SendTo(0, dataPacket, 0, SendFlags.Guaranteed | SendFlags.NoLoopback); //send to all
             }
         }
