@@ -1542,7 +1542,7 @@ namespace Rescue.Graphics
             for (int i = 0; i < scene.RootSceneNode.Children.Count(); i++)
             {
                 if (scene.RootSceneNode.Children[i].Position.Y < 20 && scene.RootSceneNode.Children[i].ID != MapIDs.UstKatID
-                    && scene.RootSceneNode.Children[i].ID != 666666 && (scene.RootSceneNode.Children[i].ID>656||scene.RootSceneNode.Children[i].ID<600))
+                    && scene.RootSceneNode.Children[i].ID != 666666 && (scene.RootSceneNode.Children[i].ID>MapIDs.BomberSquadID||scene.RootSceneNode.Children[i].ID<MapIDs.OfficerMinID))
                 {
                     scene.RootSceneNode.Children[i].Visible = !scene.RootSceneNode.Children[i].Visible;
                 }
