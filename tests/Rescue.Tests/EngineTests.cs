@@ -76,6 +76,9 @@ namespace Rescue.Tests
 
         static void ErrorBoxEndsTheProgram(string mode, string error, bool host)
         {
+            // This process's own menus from earlier tests bear the same title, so the program's
+            // window is the one that was not there before.
+            string[] before = Windows("Start Interface");
             ProcessStartInfo start = new ProcessStartInfo("mono", "Rescue.exe " + mode) { WorkingDirectory = Sim.Bin, UseShellExecute = false, RedirectStandardOutput = true };
             using (Process program = Process.Start(start))
             {
@@ -85,7 +88,9 @@ namespace Rescue.Tests
                 if (host)
                 {
                     Assert.True(Sim.Until(() => { lock (output) return output.ToString().Contains("usa_01.wav"); }, 30));
-                    Process.Start("xdotool", "search --sync --name \"Start Interface\" mousemove --window %1 60 95 click 1").WaitForExit();
+                    string window = null;
+                    Assert.True(Sim.Until(() => (window = Windows("Start Interface").Except(before).FirstOrDefault()) != null, 30));
+                    Process.Start("xdotool", "mousemove --window " + window + " 60 95 click 1").WaitForExit();
                 }
                 Assert.True(Sim.Until(() => { lock (output) return output.ToString().Contains(error); }, 30));
                 Thread.Sleep(1000);
@@ -95,6 +100,17 @@ namespace Rescue.Tests
                 if (!ended)
                     program.Kill();
                 Assert.True(ended);
+            }
+        }
+
+        static string[] Windows(string title)
+        {
+            ProcessStartInfo search = new ProcessStartInfo("xdotool", "search --name \"" + title + "\"") { UseShellExecute = false, RedirectStandardOutput = true };
+            using (Process xdotool = Process.Start(search))
+            {
+                string found = xdotool.StandardOutput.ReadToEnd();
+                xdotool.WaitForExit();
+                return found.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
             }
         }
 
