@@ -85,14 +85,21 @@ namespace Rescue.Tests
                 StringBuilder output = new StringBuilder();
                 program.OutputDataReceived += (s, a) => { lock (output) output.AppendLine(a.Data); };
                 program.BeginOutputReadLine();
+                Func<bool> shown = () => { lock (output) return output.ToString().Contains(error); };
                 if (host)
                 {
                     Assert.True(Sim.Until(() => { lock (output) return output.ToString().Contains("usa_01.wav"); }, 30));
                     string window = null;
                     Assert.True(Sim.Until(() => (window = Windows("Start Interface").Except(before).FirstOrDefault()) != null, 30));
-                    Process.Start("xdotool", "mousemove --window " + window + " 60 95 click 1").WaitForExit();
+                    // The menu shows a moment before its buttons take clicks, so New Simulation is
+                    // clicked again until the box comes.
+                    for (int i = 0; i < 10 && !shown(); i++)
+                    {
+                        Process.Start("xdotool", "mousemove --window " + window + " 60 95 click 1").WaitForExit();
+                        Sim.Until(shown, 3);
+                    }
                 }
-                Assert.True(Sim.Until(() => { lock (output) return output.ToString().Contains(error); }, 30));
+                Assert.True(Sim.Until(shown, 30));
                 Thread.Sleep(1000);
                 Assert.False(program.HasExited);
                 Process.Start("xdotool", "mousemove 320 240 key Return").WaitForExit();
